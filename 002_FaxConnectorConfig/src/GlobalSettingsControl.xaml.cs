@@ -1,0 +1,81 @@
+using System;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.ComponentModel;
+using System.Threading;
+using Meldanix.Integrations.Fax;
+using Meldanix.Localization;
+
+namespace FaxConnectorConfig
+{
+    /// <summary>
+    /// Interaction logic for GlobalSettingsControl.xaml
+    /// </summary>
+    public partial class GlobalSettingsControl : UserControl, INotifyPropertyChanged
+    {
+        #region Construction 
+        /// <summary>
+        /// Constructs a global settings control.
+        /// </summary>
+        public GlobalSettingsControl()
+        {
+            InitializeComponent();
+        }
+        #endregion
+
+        #region Construction Strings
+
+        public static string ControlName
+        {
+            get { return Strings.GetString("STR_RF_SETTINGS"); }
+        }
+
+        #endregion
+
+        #region INotifyPropertyChanged
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void RaisePropertyChanged(string name)
+        {
+            // The event is null when nothing has subscribed.
+            if (null != PropertyChanged)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(name));
+            }
+        }
+
+        #endregion
+
+        private void Test_Click(object sender, RoutedEventArgs e)
+        {
+            // Disabled first so further clicks cannot queue a second test while one is running.
+            this.testConnectionButton.IsEnabled = false;
+            // The DataContext is read here on the UI thread, and the worker only receives that
+            // object.
+            ThreadPool.QueueUserWorkItem(new WaitCallback(testConnectionsCallback), this.settingsControl.DataContext);
+        }
+        private void testConnectionsCallback(object obj)
+        {
+            try
+            {
+                FaxConnectorServiceConfiguration config = (obj as FaxServiceMachine).Configuration;
+                (obj as FaxServiceMachine).ServiceStatus = (obj as FaxServiceMachine).TestConnections(
+                    config.OnBaseURL, config.OnBaseUserName, config.OnBasePassword,
+                    config.ServerName, config.RightFaxUserName, config.RightFaxPassword,
+                    config.UseNTAuthentication);
+            }
+            finally
+            {
+                // Runs in finally so the button is re-enabled even when the test throws. Invoke
+                // moves the work to the UI thread, the only thread that may touch the button.
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+                () =>
+                {
+                    this.testConnectionButton.IsEnabled = true;
+                }));
+            }
+        }
+    }
+}

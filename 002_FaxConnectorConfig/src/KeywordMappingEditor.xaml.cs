@@ -1,0 +1,55 @@
+using Meldanix.Integrations.Fax;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Meldanix.Integrations.Fax.FaxRule.ArchivalSettings;
+
+namespace FaxConnectorConfig
+{
+  /// <summary>
+  /// Interaction logic for KeywordMappingEditor.xaml
+  /// </summary>
+  public partial class KeywordMappingEditor : Window
+  {
+    public static readonly DependencyProperty MapProperty =
+        DependencyProperty.Register("Map", typeof(KeywordMapping), typeof(KeywordMappingEditor), new UIPropertyMetadata(null));
+    public static readonly DependencyProperty KeywordTypeGroupsProperty =
+        DependencyProperty.Register("KeywordTypeGroups", typeof(Dictionary<long, OnBaseServerKeywordRecord>), typeof(KeywordMappingEditor), new UIPropertyMetadata());
+
+    public KeywordMappingEditor(KeywordMapping mapping, long docTypeId, object dataContext)
+    {
+      // The data context is assigned before InitializeComponent so the XAML bindings resolve
+      // against it as soon as the elements are created.
+      DataContext = dataContext;
+      InitializeComponent();
+      Map = mapping;
+      // The data context must be a RuleViewModel, or this cast yields null and the call throws.
+      // Setting the groups fills KeywordTypeCombo through its binding, and the default-selection
+      // check below depends on that.
+      KeywordTypeGroups = (this.DataContext as RuleViewModel).Machine.GetKeywordRecordMapForDocumentType(docTypeId);
+      // If no group is selected, select the first one by default
+      if (KeywordTypeCombo.SelectedIndex == -1 && KeywordTypeCombo.Items.Count > 0)
+      {
+        KeywordTypeCombo.SelectedIndex = 0;
+      }
+    }
+
+    public KeywordMapping Map
+    {
+      get { return (KeywordMapping)GetValue(MapProperty); }
+      set { SetValue(MapProperty, value); }
+    }
+
+    public Dictionary<long, OnBaseServerKeywordRecord> KeywordTypeGroups
+    {
+      get { return (Dictionary<long, OnBaseServerKeywordRecord>)GetValue(KeywordTypeGroupsProperty); }
+      set { SetValue(KeywordTypeGroupsProperty, value); }
+    }
+
+    private void OkClick(object sender, RoutedEventArgs e)
+    {
+      this.DialogResult = true;
+      this.Close();
+    }
+  }
+}

@@ -1,0 +1,355 @@
+using System;
+using System.Linq;
+using System.Windows.Input;
+using System.Collections.ObjectModel;
+using Meldanix.Integrations.Fax;
+
+namespace FaxConnectorConfig
+{
+    /// <summary>
+    /// DeleteRuleCommand, derived from ICommand, implements a command to remove a rule
+    /// from a FaxServiceMacine
+    /// </summary>
+    class DeleteRuleCommand : ICommand
+    {
+        /// <summary>
+        /// MyModelView, this handle to our Main Window ModelView is required
+        /// in order to respond to the command parameter, which is a rule node
+        /// from the tree control on that ModelView
+        /// </summary>
+        private MainWindowViewModel _vm;
+
+        /// <summary>
+        /// Default constructor, saves a handle to the main window ModelView
+        /// </summary>
+        /// <param name="vm">parent ModelView</param>
+        public DeleteRuleCommand(MainWindowViewModel vm)
+        {
+            // vm may be null, in which case CanExecute always returns false.
+            _vm = vm;
+        }
+        
+        /// <summary>
+        /// CanExecute, here is where we qualify the command to be sure it is safe to execute
+        /// </summary>
+        /// <param name="parameter">object passed to command, expecting a TreeViewItemViewModel</param>
+        /// <returns>true if safe to execute</returns>
+        public bool CanExecute(object parameter)
+        {
+            Boolean result = true;
+            TreeViewItemViewModel node = parameter as TreeViewItemViewModel;
+
+            // The command is enabled only with a machine selected and a rule node. The node is
+            // checked for null before its DataContext is read. The test parses as (DataContext is
+            // RuleViewModel) == false, so a null DataContext also disables the command.
+            if (_vm == null || _vm.SelectedFaxServiceMachine == null || node == null ||
+                node.DataContext is RuleViewModel == false)
+                result = false;
+
+            return result;
+        }
+
+        /// <summary>
+        /// CanExecuteChanged, this event is attached to the system option to recheck the safety of
+        /// a command if the tree changes
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            // RequerySuggested fires on input and focus changes, not when code edits the tree, so
+            // call CommandManager.InvalidateRequerySuggested after such edits. It holds handlers
+            // only weakly, so the subscriber must keep its own reference.
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        /// <summary>
+        /// Execute, this calls the MainWindowViewModel method to execute the command, passing an object
+        /// passed to command, expecting a TreeViewItemViewModel
+        /// </summary>
+        /// <param name="parameter">object passed to command, expecting a TreeViewItemViewModel</param>
+        public void Execute(object parameter)
+        {
+            // Nothing is rechecked here, and a parameter of another type reaches DeleteRule as
+            // null.
+            _vm.DeleteRule(parameter as TreeViewItemViewModel);
+        }
+    }
+
+    /// <seealso cref="ICommand" />
+    class RenameRuleCommand : ICommand
+    {
+        /// <summary>
+        /// The vm
+        /// </summary>
+        private MainWindowViewModel _vm;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RenameRuleCommand"/> class.
+        /// </summary>
+        /// <param name="vm">The vm.</param>
+        public RenameRuleCommand(MainWindowViewModel vm)
+        {
+            _vm = vm;
+        }
+
+        /// <summary>
+        /// Returns true if this command can be executed; otherwise, false.
+        /// </summary>
+        /// <returns>true if this command can be executed; otherwise, false.</returns>
+        /// <param name="parameter">
+        /// Data used by the command.  If the command does not require data to be passed, this object can be set to null.
+        /// </param>
+        public bool CanExecute(object parameter)
+        {
+            Boolean result = true;
+            TreeViewItemViewModel node = parameter as TreeViewItemViewModel;
+
+            // Same rule as in DeleteRuleCommand.
+            if (_vm == null || _vm.SelectedFaxServiceMachine == null || node == null ||
+                node.DataContext is RuleViewModel == false)
+                result = false;
+
+            return result;
+        }
+
+
+        /// <summary>
+        /// Occurs when changes occur that affect whether the command should execute.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            // Same requery behaviour as in DeleteRuleCommand.
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        /// <summary>
+        /// Executes the command
+        /// </summary>
+        /// <param name="parameter">The parameter.</param>
+        public void Execute(object parameter)
+        {
+            _vm.RenameRule(parameter as TreeViewItemViewModel);
+        }
+    }
+
+    /// <seealso cref="ICommand" />
+    class MoveRuleUpCommand : ICommand
+    {
+        /// <summary>
+        /// The vm
+        /// </summary>
+        private MainWindowViewModel _vm;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="MoveRuleUpCommand"/> class.
+        /// </summary>
+        /// <param name="vm">The vm.</param>
+        public MoveRuleUpCommand(MainWindowViewModel vm)
+        {
+            _vm = vm;
+        }
+
+        /// <summary>
+        /// Returns true if this command can be executed; otherwise, false.
+        /// </summary>
+        /// <returns>true if this command can be executed; otherwise, false.</returns>
+        /// <param name="parameter">
+        /// Data used by the command.  If the command does not require data to be passed, this object can be set to null.
+        /// </param>
+        public bool CanExecute(object parameter)
+        {
+            Boolean result = true;
+            TreeViewItemViewModel node = parameter as TreeViewItemViewModel;
+
+            if (_vm == null || _vm.SelectedFaxServiceMachine == null || node == null ||
+                node.DataContext is RuleViewModel == false)
+            {
+                result = false;
+            }
+            else
+            {
+                // Precondition: a rule node always has a Parent, and a node without one throws
+                // NullReferenceException here.
+                ObservableCollection<TreeViewItemViewModel> collection = node.Parent.Children;
+                int index = collection.IndexOf(node);
+                // Index 0 (the first rule) or -1 (not in its parent's list) disables moving up.
+                // With three rules, only indexes 1 and 2 can move up.
+                if (index <= 0)
+                {
+                    result = false;
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Occurs when changes occur that affect whether the command should execute.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        /// <summary>
+        /// Executes the command
+        /// </summary>
+        /// <param name="parameter">The parameter.</param>
+        public void Execute(object parameter)
+        {
+            _vm.MoveRuleUp(parameter as TreeViewItemViewModel);
+        }
+    }
+
+    /// <seealso cref="ICommand" />
+    class MoveRuleDownCommand : ICommand
+    {
+        /// <summary>
+        /// The vm
+        /// </summary>
+        private MainWindowViewModel _vm;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="MoveRuleDownCommand"/> class.
+        /// </summary>
+        /// <param name="vm">The vm.</param>
+        public MoveRuleDownCommand(MainWindowViewModel vm)
+        {
+            _vm = vm;
+        }
+
+        /// <summary>
+        /// Returns true if this command can be executed; otherwise, false.
+        /// </summary>
+        /// <returns>true if this command can be executed; otherwise, false.</returns>
+        /// <param name="parameter">
+        /// Data used by the command.  If the command does not require data to be passed, this object can be set to null.
+        /// </param>
+        public bool CanExecute(object parameter)
+        {
+            Boolean result = true;
+            TreeViewItemViewModel node = parameter as TreeViewItemViewModel;
+
+            if (_vm == null || _vm.SelectedFaxServiceMachine == null || node == null ||
+                node.DataContext is RuleViewModel == false)
+            {
+                result = false;
+            }
+            else
+            {
+                // Same Parent precondition as in MoveRuleUpCommand.
+                ObservableCollection<TreeViewItemViewModel> collection = node.Parent.Children;
+                int index = collection.IndexOf(node);
+                // Count is one past the last index. With three rules, index 2 is last and
+                // disabled, so only 0 and 1 can move down, and a single rule can move in neither
+                // direction.
+                int maxIndex = collection.Count;
+                if (index >= maxIndex - 1)
+                {
+                    result = false;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Occurs when changes occur that affect whether the command should execute.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        /// <summary>
+        /// Executes the command
+        /// </summary>
+        /// <param name="parameter">The parameter.</param>
+        public void Execute(object parameter)
+        {
+            _vm.MoveRuleDown(parameter as TreeViewItemViewModel);
+        }
+
+    }
+
+    /// <summary>
+    /// CopyRuleCommand , derived from ICommand, implements a command to copy a rule
+    /// in a FaxServiceMacine
+    /// </summary>
+    class CopyRuleCommand : ICommand
+    {
+        #region data
+
+        /// <summary>
+        /// MyModelView, this handle to our Main Window ModelView is required
+        /// in order to respond to the command parameter, which is a rule node
+        /// from the tree control on that ModelView
+        /// </summary>
+        private MainWindowViewModel _vm;
+
+        #endregion // data
+
+        #region constructor
+
+        /// <summary>
+        /// Default constructor, saves a handle to the main window ModelView
+        /// </summary>
+        /// <param name="vm">parent ModelView</param>
+        public CopyRuleCommand(MainWindowViewModel vm)
+            {
+            // vm may be null, in which case CanExecute returns false.
+            _vm = vm;
+            }
+
+        #endregion // constructor
+
+        /// <summary>
+        /// CanExecute, here is where we qualify the command to be sure it is safe to execute
+        /// </summary>
+        /// <param name="parameter">object passed to command, expecting a TreeViewItemViewModel</param>
+		/// <returns>True if execution is allowed.</returns>
+        public bool CanExecute(object parameter)
+        {
+            Boolean result = true;
+            TreeViewItemViewModel node = parameter as TreeViewItemViewModel;
+
+            // Execute depends on this check passing, because it dereferences the node and its
+            // DataContext without testing them.
+            if (_vm == null || _vm.SelectedFaxServiceMachine == null || node == null ||
+                node.DataContext is RuleViewModel == false)
+                result = false;
+
+            return result;
+        }
+
+        /// <summary>
+        /// CanExecuteChanged, this event is attached to the system option to recheck the safety of
+        /// a command if the tree changes
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        /// <summary>
+        /// Execute, this calls the MainWindowViewModel method to execute the command, passing an object
+        /// passed to command, expecting a TreeViewItemViewModel
+        /// </summary>
+        /// <param name="parameter">object passed to command, expecting a TreeViewItemViewModel</param>
+        public void Execute(object parameter)
+        {
+            TreeViewItemViewModel node = parameter as TreeViewItemViewModel;
+            // A non-node parameter or a DataContext that is not a RuleViewModel throws
+            // NullReferenceException here.
+            FaxRule rule = (node.DataContext as RuleViewModel).Rule;
+
+            // Unlike the other commands, this one passes the FaxRule itself to the view model
+            // rather than the tree node.
+            _vm.CopyRule(rule);
+        }
+    }
+
+}
