@@ -401,6 +401,17 @@ namespace RFCOMAPILib {
         urfPNG = 9,
     }
 
+    public enum BoolType {
+        False,
+        True,
+    }
+
+    [ComImport]
+    [Guid("D7F899D6-087A-461F-96E4-0C19AAD41E5C")]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
+    public interface PhoneItem {
+    }
+
     public enum PhoneItemType {
         piElement,
         piGroup,

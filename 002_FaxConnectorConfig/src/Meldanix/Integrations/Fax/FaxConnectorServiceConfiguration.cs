@@ -3,7 +3,7 @@ namespace Meldanix.Integrations.Fax
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.Runtime.Serialization.DataContractAttribute(Name="FaxConnectorServiceConfiguration", Namespace="http://schemas.datacontract.org/2004/07/Meldanix.Integrations.Fax")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
-    public class FaxConnectorServiceConfiguration : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+    public partial class FaxConnectorServiceConfiguration : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
         
         private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
         
