@@ -158,7 +158,8 @@ namespace FaxConnectorSvc
                 foreach (var operation in operations)
                 {
                     var serializerBehavior = operation.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
-                    serializerBehavior.MaxItemsInObjectGraph = int.MaxValue;
+                    if (serializerBehavior != null)
+                        serializerBehavior.MaxItemsInObjectGraph = int.MaxValue;
                 }
                 _serviceHost.Open();
             }
