@@ -604,4 +604,209 @@ namespace RFCOMAPILib {
         [DispId(106)]
         void ReadFromXML([In, MarshalAs(UnmanagedType.BStr)] string XMLFileName);
     }
+
+    /// <summary>
+    /// A connection to the fax server, created by ProgID. The four settings are put before Open,
+    /// which signs in; the other members need an open connection. GetFax gives null for an unknown
+    /// handle.
+    /// </summary>
+    [ComImport]
+    [Guid("E73E9AE5-2593-4440-BCA1-295287DA99D4")]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
+    public interface ServerConnection {
+        [DispId(1)]
+        string ServerName {
+            [DispId(1)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [param: In, MarshalAs(UnmanagedType.BStr)]
+            set;
+        }
+
+        [DispId(2)]
+        string UserID {
+            [DispId(2)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [param: In, MarshalAs(UnmanagedType.BStr)]
+            set;
+        }
+
+        [DispId(3)]
+        string Password {
+            [DispId(3)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [param: In, MarshalAs(UnmanagedType.BStr)]
+            set;
+        }
+
+        [DispId(4)]
+        BoolType UseNTAuthentication {
+            [DispId(4)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [param: In]
+            set;
+        }
+
+        [DispId(5)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        void Open();
+
+        [DispId(6)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        void Close();
+
+        [DispId(7)]
+        UserGroup[] Groups {
+            [DispId(7)]
+            [return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_DISPATCH)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(8)]
+        FaxUser[] Users {
+            [DispId(8)]
+            [return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_DISPATCH)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        /// <summary>
+        /// The names ReceivedFax.GetField answers.
+        /// </summary>
+        [DispId(9)]
+        string[] FaxFieldNames {
+            [DispId(9)]
+            [return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_BSTR)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(10)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_DISPATCH)]
+        ReceivedFax[] GetFaxes([In, MarshalAs(UnmanagedType.BStr)] string UserID, [In] BoolType IncludeImported);
+
+        [DispId(11)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        ReceivedFax GetFax([In] int Handle);
+    }
+
+    [ComImport]
+    [Guid("6D5C2D9F-0AB2-45F3-82DB-CB8858C52A1E")]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
+    public interface UserGroup {
+        [DispId(0)]
+        string ID {
+            [DispId(0)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(1)]
+        string Name {
+            [DispId(1)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+    }
+
+    /// <summary>
+    /// GroupID is the ID of the user's group, empty for a user in no group.
+    /// </summary>
+    [ComImport]
+    [Guid("0ABB0333-319B-4559-B064-17BA0CC7F47B")]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
+    public interface FaxUser {
+        [DispId(0)]
+        string ID {
+            [DispId(0)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(1)]
+        string Name {
+            [DispId(1)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(2)]
+        string GroupID {
+            [DispId(2)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+    }
+
+    /// <summary>
+    /// A received fax. Putting Imported records the mark on the server at once. Image is the fax
+    /// image as TIFF bytes.
+    /// </summary>
+    [ComImport]
+    [Guid("47E6B45E-3480-4899-B159-B211A4935EF7")]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
+    public interface ReceivedFax {
+        [DispId(0)]
+        int Handle {
+            [DispId(0)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(1)]
+        DateTime Date {
+            [DispId(1)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(2)]
+        int Status {
+            [DispId(2)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(3)]
+        BoolType Imported {
+            [DispId(3)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+            [DispId(3)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [param: In]
+            set;
+        }
+
+        [DispId(4)]
+        string XML {
+            [DispId(4)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(5)]
+        byte[] Image {
+            [DispId(5)]
+            [return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_UI1)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        /// <summary>
+        /// Gives an empty string for a field the fax does not have.
+        /// </summary>
+        [DispId(6)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        string GetField([In, MarshalAs(UnmanagedType.BStr)] string Name);
+    }
 }
