@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Windows;
 
 using Meldanix.Integrations.Fax;
-using Meldanix.Integrations.Fax.ClientService;
 
 #endregion
 

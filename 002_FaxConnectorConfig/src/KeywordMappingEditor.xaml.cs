@@ -2,7 +2,7 @@ using Meldanix.Integrations.Fax;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Meldanix.Integrations.Fax.FaxRule.ArchivalSettings;
+using static Meldanix.Integrations.Fax.FaxRule.ArchivalSettings;
 
 namespace FaxConnectorConfig
 {

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Meldanix.Integrations.Fax.FaxRule;
+using static Meldanix.Integrations.Fax.FaxRule;
 
 namespace FaxConnectorConfig
 {

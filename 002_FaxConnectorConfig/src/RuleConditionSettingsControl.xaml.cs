@@ -1,5 +1,5 @@
 using Meldanix.Integrations.Fax;
-using Meldanix.Integrations.Fax.FaxRule;
+using static Meldanix.Integrations.Fax.FaxRule;
 using Meldanix.Localization;
 using System;
 using System.Collections.Generic;

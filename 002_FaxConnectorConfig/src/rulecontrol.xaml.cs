@@ -1,5 +1,4 @@
 using Meldanix.Integrations.Fax;
-using Infragistics.Windows.Controls;
 using System.ComponentModel;
 using System.Windows.Controls;
 

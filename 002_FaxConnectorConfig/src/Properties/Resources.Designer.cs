@@ -563,6 +563,12 @@ namespace FaxConnectorConfig.Properties {
             }
         }
         
+        internal static string STR_RF_FAX_CONNECTOR_NAME_OEM_FISERVE {
+            get {
+                return ResourceManager.GetString("STR_RF_FAX_CONNECTOR_NAME_OEM_FISERVE", resourceCulture);
+            }
+        }
+        
         internal static string STR_RF_FAX_HANDLE {
             get {
                 return ResourceManager.GetString("STR_RF_FAX_HANDLE", resourceCulture);

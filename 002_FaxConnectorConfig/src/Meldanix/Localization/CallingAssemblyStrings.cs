@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Resources;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Security;
 
 namespace Meldanix.Localization
 {
@@ -69,6 +71,42 @@ namespace Meldanix.Localization
             }
 
             return resourceManager;
+        }
+    }
+
+    /// <summary>
+    /// The strings of the calling assembly's Properties/Resources; a key with no string comes
+    /// back as it is.
+    /// </summary>
+    public static class Strings
+    {
+        public enum StringEscapeType
+        {
+            XML
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetString(string key)
+        {
+            return CallingAssemblyStrings.GetString(key, Assembly.GetCallingAssembly()) ?? key;
+        }
+
+        /// <summary>
+        /// The string formatted with the arguments.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetString(string key, params object[] args)
+        {
+            return string.Format(CallingAssemblyStrings.GetString(key, Assembly.GetCallingAssembly()) ?? key, args);
+        }
+
+        /// <summary>
+        /// The string from the given assembly, escaped for XML.
+        /// </summary>
+        public static string GetString(string key, Assembly assembly, StringEscapeType escapeType)
+        {
+            string str = CallingAssemblyStrings.GetString(key, assembly) ?? key;
+            return escapeType == StringEscapeType.XML ? SecurityElement.Escape(str) : str;
         }
     }
 }
