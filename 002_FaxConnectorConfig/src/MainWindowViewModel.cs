@@ -352,4 +352,207 @@ namespace FaxConnectorConfig
         }
     }
 
+    /// <summary>
+    /// Base of the commands that call a view model method. Unless a command says otherwise, it can
+    /// execute only while a machine is selected. CanExecuteChanged follows
+    /// CommandManager.RequerySuggested, as in DeleteRuleCommand.
+    /// </summary>
+    abstract class ViewModelCommand : ICommand
+    {
+        protected MainWindowViewModel _vm;
+
+        protected ViewModelCommand(MainWindowViewModel vm)
+        {
+            _vm = vm;
+        }
+
+        public virtual bool CanExecute(object parameter)
+        {
+            return _vm != null && _vm.SelectedFaxServiceMachine != null;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        public abstract void Execute(object parameter);
+    }
+
+    /// <summary>
+    /// Adds a rule to the selected machine.
+    /// </summary>
+    class AddRuleCommand : ViewModelCommand
+    {
+        public AddRuleCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            _vm.AddRule();
+        }
+    }
+
+    /// <summary>
+    /// Finds a rule of the selected machine and selects it.
+    /// </summary>
+    class FindRuleCommand : ViewModelCommand
+    {
+        public FindRuleCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            _vm.FindRule();
+        }
+    }
+
+    /// <summary>
+    /// Disconnects the selected machine, offering to save its changes.
+    /// </summary>
+    class DisconnectCommand : ViewModelCommand
+    {
+        public DisconnectCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            _vm.Disconnect();
+        }
+    }
+
+    /// <summary>
+    /// Pauses the selected machine's service, or runs it when it is not running.
+    /// </summary>
+    class PauseCommand : ViewModelCommand
+    {
+        public PauseCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            _vm.Pause();
+        }
+    }
+
+    /// <summary>
+    /// Saves the selected machine's configuration to its service.
+    /// </summary>
+    class SaveCommand : ViewModelCommand
+    {
+        public SaveCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            _vm.SaveConfiguration();
+        }
+    }
+
+    /// <summary>
+    /// Imports a configuration file into the selected machine.
+    /// </summary>
+    class ImportCommand : ViewModelCommand
+    {
+        public ImportCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            _vm.ImportConfiguration();
+        }
+    }
+
+    /// <summary>
+    /// Exports the selected machine's configuration to a file.
+    /// </summary>
+    class ExportCommand : ViewModelCommand
+    {
+        public ExportCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            _vm.ExportConfiguration();
+        }
+    }
+
+    /// <summary>
+    /// Discards the selected machine's unsaved changes.
+    /// </summary>
+    class DiscardCommand : ViewModelCommand
+    {
+        public DiscardCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            _vm.DiscardConfiguration();
+        }
+    }
+
+    /// <summary>
+    /// Reloads the selected machine's event log.
+    /// </summary>
+    class RefreshEventsCommand : ViewModelCommand
+    {
+        public RefreshEventsCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            _vm.RefreshEvents();
+        }
+    }
+
+    /// <summary>
+    /// Connects to the machine whose name is the parameter.
+    /// </summary>
+    class ConnectCommand : ViewModelCommand
+    {
+        public ConnectCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            return _vm != null && !string.IsNullOrWhiteSpace(parameter as string);
+        }
+
+        public override void Execute(object parameter)
+        {
+            _vm.Connect(parameter as string);
+        }
+    }
+
+    /// <summary>
+    /// Ends the application. Closing the main window runs the view model's Exit (mainWindow_Closing),
+    /// so Exit is not called here as well: a second call fails in StopPolling.
+    /// </summary>
+    class ExitCommand : ViewModelCommand
+    {
+        public ExitCommand(MainWindowViewModel vm) : base(vm)
+        {
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            return _vm != null;
+        }
+
+        public override void Execute(object parameter)
+        {
+            System.Windows.Application.Current.Shutdown();
+        }
+    }
 }
