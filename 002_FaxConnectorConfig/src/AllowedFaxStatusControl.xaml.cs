@@ -13,15 +13,15 @@ namespace FaxConnectorConfig
     public partial class AllowedFaxStatusControl : UserControl
     {
         /// <summary>
-        /// The fax server's status numbers are not given anywhere in this code, so each status is
-        /// numbered by its place in this list. Confirm the numbers against the fax server.
+        /// The statuses, numbered by their place in this list: a fax's way through the server,
+        /// then the other states. 6, Done OK, is the status a new rule archives.
         /// </summary>
         private static readonly string[] _statusKeys =
         {
-            "DONEERROR", "DONEOK", "DUPLICATE", "ERROR", "HELDFORPREVIEW", "INAPPROVAL", "INCONVERSION",
-            "INOCR", "INPRINT", "INSCHEDULE", "INSEND", "INVALIDATION", "MANUALFCS", "NEEDSATTACHMENT",
-            "NEEDSATTENTION", "NEEDSCONVERSION", "NEEDSFCS", "NEEDSTOBESENT", "QUEUEDFOROCR",
-            "QUEUEDFORPRINTING", "UNBORN"
+            "UNBORN", "NEEDSFCS", "NEEDSCONVERSION", "NEEDSTOBESENT", "INCONVERSION", "INSEND", "DONEOK",
+            "DONEERROR", "DUPLICATE", "ERROR", "HELDFORPREVIEW", "INAPPROVAL", "INOCR", "INPRINT",
+            "INSCHEDULE", "INVALIDATION", "MANUALFCS", "NEEDSATTACHMENT", "NEEDSATTENTION",
+            "QUEUEDFOROCR", "QUEUEDFORPRINTING"
         };
 
         private readonly List<FaxStatus> _statuses =
