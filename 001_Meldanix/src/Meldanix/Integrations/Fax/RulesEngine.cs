@@ -91,6 +91,7 @@ namespace Meldanix.Integrations.Fax
                     // The queue is filled during ExecuteRules through AddToPendingArchive, so it
                     // must be emptied first.
                     this._archiveQueue.Clear();
+                    this._status.SinceLastPollFaxesArchived = 0;
 
                     this._status.Action = RulesEngineAction.ProcessingFaxes;
                     faxesToDispose = this._rightFaxServer.ExecuteRules(this);

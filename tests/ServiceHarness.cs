@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Threading;
+using DmsServer;
+using Meldanix.Integrations.Fax;
+
+namespace FaxConnector.Tests
+{
+    /// <summary>
+    /// FaxConnectorSvc.exe as it runs here: a copy of its output folder under mono-service in Xvfb,
+    /// with the DMS stand-in started in this process and a copy of the fax server stand-in's
+    /// sample data. Start writes config.xml when given a configuration.
+    /// </summary>
+    internal sealed class ServiceHarness : IDisposable
+    {
+        public const string Address = "net.tcp://localhost:8008/FaxConfigurationSvc";
+        private static readonly string _baseFolder = AppDomain.CurrentDomain.BaseDirectory;
+        private readonly ApplicationServer _dms;
+        private readonly List<ICommunicationObject> _channels = new List<ICommunicationObject>();
+        private Process _process;
+
+        public ServiceHarness()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            copy(Path.GetFullPath(Path.Combine(_baseFolder, "../../../../001_Meldanix/src/FaxConnectorSvc/bin/Debug/net48")), ServiceFolder);
+            File.Delete(Path.Combine(ServiceFolder, "config.xml"));
+            copy(Path.Combine(_baseFolder, "FaxServerSample"), FaxFolder);
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            DmsPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            _dms = new ApplicationServer(Path.Combine(_baseFolder, "dms.xml"), DmsFolder);
+            _dms.Start(DmsPort);
+        }
+
+        public string Folder { get; private set; }
+        public int DmsPort { get; private set; }
+        public string ServiceFolder { get { return Path.Combine(Folder, "service"); } }
+        public string FaxFolder { get { return Path.Combine(Folder, "faxserver"); } }
+        public string DmsFolder { get { return Path.Combine(Folder, "dms"); } }
+        public string EventLogFolder { get { return Path.Combine(Folder, "eventlog"); } }
+
+        /// <summary>
+        /// A configuration for the stand-ins with one rule: status 6 faxes of the Sales group and of
+        /// Carol go into scan queue 7 as Fax Image documents, with the sender's number, a static
+        /// department and an XML copy.
+        /// </summary>
+        public FaxConnectorServiceConfiguration Configuration(bool processOnStart)
+        {
+            FaxConnectorServiceConfiguration config = new FaxConnectorServiceConfiguration
+            {
+                OnBaseURL = string.Format("http://127.0.0.1:{0}/", DmsPort), OnBaseUserName = "admin", OnBasePassword = "secret",
+                ServerName = "FAXSERVER", RightFaxUserName = "ADMIN", RightFaxPassword = "secret",
+                PollingInterval = 10, ProcessOnStart = processOnStart
+            };
+            FaxRule rule = ConfigurationTests.NewRule("Sales and Carol");
+            rule.Permissions.AddPermission(new PermissionObject("Sales", "SALES", ""));
+            rule.Permissions.AddPermission(new PermissionObject("Carol Cole", "CAROL", "SUPPORT"));
+            rule.ArchivalInfo.ScanQueue = new FaxRule.ArchivalSettings.OnBaseScanQueue { ID = 7, InitialStatus = 2 };
+            rule.ArchivalInfo.KeywordMappings.Add(new FaxRule.ArchivalSettings.KeywordMapping { Type = FaxRule.ArchivalSettings.KeywordMapping.PropertyType.FaxProperty, FaxProperty = "FromFaxNumber", RecordID = -1, ID = 11 });
+            rule.ArchivalInfo.KeywordMappings.Add(new FaxRule.ArchivalSettings.KeywordMapping { Type = FaxRule.ArchivalSettings.KeywordMapping.PropertyType.Static, FaxProperty = "Billing", RecordID = 3, ID = 13 });
+            config.Rules.Add(rule);
+            return config;
+        }
+
+        public void Start(FaxConnectorServiceConfiguration config)
+        {
+            if (config != null)
+            {
+                File.WriteAllText(Path.Combine(ServiceFolder, "config.xml"), config.SaveToXML());
+            }
+            ProcessStartInfo start = new ProcessStartInfo("xvfb-run", string.Format("-a mono-service --no-daemon -l:{0} -d:{1} FaxConnectorSvc.exe", LockFile, ServiceFolder))
+            {
+                WorkingDirectory = ServiceFolder,
+                UseShellExecute = false
+            };
+            start.EnvironmentVariables["FAXSERVER_STUB_DATA"] = FaxFolder;
+            start.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + EventLogFolder;
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            _process = Process.Start(start);
+            WaitFor(() => { using (TcpClient client = new TcpClient()) { try { client.Connect("localhost", 8008); return true; } catch (SocketException) { return false; } } });
+        }
+
+        public IRemoteConfiguraiton Connect(IClientCallback callback)
+        {
+            NetTcpBinding binding = new NetTcpBinding { MaxReceivedMessageSize = int.MaxValue };
+            DuplexChannelFactory<IRemoteConfiguraiton> factory = new DuplexChannelFactory<IRemoteConfiguraiton>(new InstanceContext(callback), binding, new EndpointAddress(Address));
+            _channels.Add(factory);
+            return factory.CreateChannel();
+        }
+
+        /// <summary>
+        /// Stops the service as its host does (SIGTERM to mono-service) and waits for it to end.
+        /// </summary>
+        public bool Stop()
+        {
+            foreach (ICommunicationObject channel in _channels)
+            {
+                channel.Abort();
+            }
+            _channels.Clear();
+            if (_process == null || _process.HasExited)
+            {
+                return true;
+            }
+            if (File.Exists(LockFile))
+            {
+                Process.Start("kill", File.ReadAllText(LockFile).Trim()).WaitForExit();
+            }
+            return _process.WaitForExit(30000);
+        }
+
+        public string EventLogText()
+        {
+            return !Directory.Exists(EventLogFolder) ? "" : string.Join("\n", Directory.GetFiles(EventLogFolder, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+        }
+
+        public void Dispose()
+        {
+            if (!Stop())
+            {
+                _process.Kill();
+            }
+            _dms.Stop();
+            Directory.Delete(Folder, true);
+        }
+
+        public static void WaitFor(Func<bool> condition, int seconds = 30)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    throw new TimeoutException();
+                }
+                Thread.Sleep(200);
+            }
+        }
+
+        private string LockFile { get { return Path.Combine(Folder, "service.lock"); } }
+
+        private static void copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+            {
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            }
+        }
+    }
+}
