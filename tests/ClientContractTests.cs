@@ -32,15 +32,7 @@ namespace FaxConnector.Tests
         [Fact]
         public void AConfigurationCrossesBetweenTheServiceAndTheClientContractsWhole()
         {
-            FaxConnectorServiceConfiguration config = new FaxConnectorServiceConfiguration { OnBaseURL = "http://127.0.0.1:8090/", PollingInterval = 5 };
-            FaxRule rule = ConfigurationTests.NewRule("Invoices");
-            FaxRule.RuleCondition condition = new FaxRule.RuleCondition { Operator = FaxRule.RuleCondition.RuleOperator.PhoneNumber, RightFaxProperty = "ToFaxNumber" };
-            condition.CompareValues.Add(new FaxRule.RuleCondition.CompareValue("555-0100"));
-            rule.Conditions.Add(condition);
-            rule.Permissions.AddPermission(new PermissionObject("Sales", "SALES", ""));
-            rule.ArchivalInfo.ScanQueue = new FaxRule.ArchivalSettings.OnBaseScanQueue { ID = 7, InitialStatus = 2, AddDocumentsToSeparateBatches = true };
-            rule.ArchivalInfo.KeywordMappings.Add(new FaxRule.ArchivalSettings.KeywordMapping { Type = FaxRule.ArchivalSettings.KeywordMapping.PropertyType.Static, FaxProperty = "Fax", ID = 11, RecordID = 3 });
-            config.Rules.Add(rule);
+            FaxConnectorServiceConfiguration config = ConfigurationTests.SampleConfiguration();
             string serviceXml = write(config);
 
             Client.FaxConnectorServiceConfiguration client = read<Client.FaxConnectorServiceConfiguration>(serviceXml);

@@ -27,13 +27,16 @@ namespace FaxConnector.Tests
             return rule;
         }
 
-        [Fact]
-        public void XmlRoundTripKeepsTheConfigurationAndItsRules()
+        /// <summary>
+        /// A configuration with one rule that has a condition, a group permission, a scan queue
+        /// and a static keyword mapping.
+        /// </summary>
+        internal static FaxConnectorServiceConfiguration SampleConfiguration()
         {
             FaxConnectorServiceConfiguration config = new FaxConnectorServiceConfiguration
             {
                 OnBaseURL = "http://127.0.0.1:8090/", OnBaseUserName = "admin", OnBasePassword = "pw",
-                ServerName = "FAXSRV", RightFaxUserName = "sysadmin", RightFaxPassword = "fx", UseNTAuthentication = true,
+                ServerName = "FAXSERVER", RightFaxUserName = "sysadmin", RightFaxPassword = "fx", UseNTAuthentication = true,
                 PollingInterval = 5, ProcessOnStart = true, Name = "Main"
             };
             FaxRule rule = NewRule("Invoices");
@@ -44,11 +47,18 @@ namespace FaxConnector.Tests
             rule.ArchivalInfo.ScanQueue = new FaxRule.ArchivalSettings.OnBaseScanQueue { ID = 7, InitialStatus = 2, AddDocumentsToSeparateBatches = true };
             rule.ArchivalInfo.KeywordMappings.Add(new FaxRule.ArchivalSettings.KeywordMapping { Type = FaxRule.ArchivalSettings.KeywordMapping.PropertyType.Static, FaxProperty = "Fax", ID = 11, RecordID = 3 });
             config.Rules.Add(rule);
+            return config;
+        }
+
+        [Fact]
+        public void XmlRoundTripKeepsTheConfigurationAndItsRules()
+        {
+            FaxConnectorServiceConfiguration config = SampleConfiguration();
 
             FaxConnectorServiceConfiguration read = new FaxConnectorServiceConfiguration(config.SaveToXML());
 
             Assert.False(read.IsNew);
-            Assert.Equal(new object[] { "http://127.0.0.1:8090/", "admin", "pw", "FAXSRV", "sysadmin", "fx", true, 5, true, "Main" },
+            Assert.Equal(new object[] { "http://127.0.0.1:8090/", "admin", "pw", "FAXSERVER", "sysadmin", "fx", true, 5, true, "Main" },
                 new object[] { read.OnBaseURL, read.OnBaseUserName, read.OnBasePassword, read.ServerName, read.RightFaxUserName, read.RightFaxPassword, read.UseNTAuthentication, read.PollingInterval, read.ProcessOnStart, read.Name });
             FaxRule back = Assert.Single(read.Rules);
             Assert.Equal("Invoices", back.Name);
