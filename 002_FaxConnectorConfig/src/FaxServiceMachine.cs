@@ -82,10 +82,13 @@ namespace FaxConnectorConfig
             /* Needed to be able to send multiple return objects from server */
             OperationDescriptionCollection operations = proxy.Endpoint.Contract.Operations;
             // Every operation in the contract gets the raised limit. WCF reads these behaviors
-            // when the proxy opens, so this has to happen before Connect.
+            // when the proxy opens, so this has to happen before Connect. Mono adds the behavior
+            // only at Open, so there the operations keep the default limit.
             foreach (OperationDescription op in operations)
             {
-                op.Behaviors.Find<DataContractSerializerOperationBehavior>().MaxItemsInObjectGraph = int.MaxValue;
+                var serializerBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>();
+                if (serializerBehavior != null)
+                    serializerBehavior.MaxItemsInObjectGraph = int.MaxValue;
             }  
             //Create the proxy
             this._proxy = proxy;
@@ -262,12 +265,12 @@ namespace FaxConnectorConfig
                 // calls return that same cached list, so the entry is added only once per scan
                 // queue.
                 docTypes = _proxy.GetDocumentTypesForScanQueue(scanQueueID);
-                OnBaseServerDocumentType unindexed = new OnBaseServerDocumentType();
-                unindexed.ID = 0;
-                unindexed.Name = Meldanix.Localization.Strings.GetString("STR_RF_UNINDEXED_DOCUMENT_TYPE");
-                docTypes.Insert(0, unindexed);
                 if (docTypes != null)
                 {
+                    OnBaseServerDocumentType unindexed = new OnBaseServerDocumentType();
+                    unindexed.ID = 0;
+                    unindexed.Name = Meldanix.Localization.Strings.GetString("STR_RF_UNINDEXED_DOCUMENT_TYPE");
+                    docTypes.Insert(0, unindexed);
                     _scanQueueToDocTypeMap.Add(scanQueueID, docTypes);
                 }
             }
@@ -341,10 +344,10 @@ namespace FaxConnectorConfig
                 if (this._rightFaxUserList == null)
                 {
                     this._rightFaxUserList = _proxy.GetPermissionObjects();
-                    /*Sort them by Name*/
-                    this._rightFaxUserList.Sort(new Comparison<PermissionObject>((x, y) => { return x.Name.CompareTo(y.Name); }));
                     if (this._rightFaxUserList != null)
                     { 
+                        /*Sort them by Name*/
+                        this._rightFaxUserList.Sort(new Comparison<PermissionObject>((x, y) => { return x.Name.CompareTo(y.Name); }));
                         // The "All" entry is inserted after sorting so it stays first.
                         this._rightFaxUserList.Insert(0, new PermissionObject{Name = Meldanix.Localization.Strings.GetString("STR_RF_ALL")});
                     }
@@ -477,6 +480,7 @@ namespace FaxConnectorConfig
             _docTypeList = null;
             _scanQueueList = null;
             _rightFaxUserMap = null;
+            _rightFaxUserList = null;
             _faxProperties = null;
             _scanQueueToDocTypeMap.Clear();
             _docTypeToKeywordRecordTypeMap.Clear();
