@@ -1,6 +1,7 @@
 // Compile-time stand-in for the ribbon controls of the Infragistics WPF suite (XAML namespace
 // http://infragistics.com/Ribbon), which NuGet does not serve: the window, its content host, the
-// ribbon with its tabs, groups, application menu and contextual tab groups, and the button tool.
+// ribbon with its tabs, groups, application menu and contextual tab groups, and the button tool
+// with its caption.
 // Each is the plain WPF control it acts as.
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -79,8 +80,20 @@ namespace Infragistics.Windows.Ribbon
     {
     }
 
+    /// <summary>
+    /// A button that shows its caption.
+    /// </summary>
     public class ButtonTool : Button
     {
+        public static readonly DependencyProperty CaptionProperty =
+            DependencyProperty.Register("Caption", typeof(string), typeof(ButtonTool),
+                new PropertyMetadata(null, (d, e) => ((ButtonTool)d).Content = e.NewValue));
+
+        public string Caption
+        {
+            get { return (string)this.GetValue(CaptionProperty); }
+            set { this.SetValue(CaptionProperty, value); }
+        }
     }
 
     /// <summary>
