@@ -33,6 +33,9 @@ namespace FaxConnectorConfig
             else
             {
                 this.InitializeComponent();
+                // Built here, on the UI thread with the dispatcher running, because the view model's
+                // panels capture the UI SynchronizationContext when they are created.
+                this.DataContext = new MainWindowViewModel();
 
                 // if this were scaled, the height would be less because of DPI settings
                 if (this.Height > SystemParameters.PrimaryScreenHeight)

@@ -146,10 +146,26 @@ namespace FaxConnectorConfig
         public FaxServiceMachine SelectedFaxServiceMachine
         {
             get { return (FaxServiceMachine)GetValue(SelectedFaxServiceMachineProperty); }
-            set { SetValue(SelectedFaxServiceMachineProperty, value); }
+            set { SetValue(SelectedFaxServiceMachineProperty, value); this.RaisePropertyChanged("PauseButtonText"); }
         }
 
         #endregion
+
+        /// <summary>
+        /// The pause button offers to pause a running service and to begin processing otherwise.
+        /// </summary>
+        public string PauseButtonText
+        {
+            get
+            {
+                FaxServiceMachine machine = this.SelectedFaxServiceMachine;
+                if (machine != null && machine.ServiceStatus.Status == ServiceControllerStatus.Running)
+                {
+                    return Strings.GetString("STR_RF_PAUSE");
+                }
+                return _pauseButtonText;
+            }
+        }
 
         #region FaxServiceMachineTree
 
@@ -413,6 +429,7 @@ namespace FaxConnectorConfig
             // The status is read again so the display reflects the state after the pause or run
             // request.
             this.SelectedFaxServiceMachine.ServiceStatus = this.SelectedFaxServiceMachine.GetServiceStatus();
+            this.RaisePropertyChanged("PauseButtonText");
         }
 
         public void SaveConfiguration()
@@ -608,7 +625,7 @@ namespace FaxConnectorConfig
                 // silentlyFail is false.
                 if (machine.Connect())
                 {
-                    ServiceStatus status = machine.TestConnections();
+                    machine.ServiceStatus = machine.TestConnections();
                     // An empty configuration is used when the service returns none, so loadRules
                     // and the PropertyChanged subscription in generateTreeViewItem always have an
                     // object to work with.
