@@ -275,6 +275,15 @@ namespace FaxConnectorConfig
             }
         }
 
+        /// <summary>
+        /// The user list is the shown machine's fax users, "All" first.
+        /// </summary>
+        private void thisControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            FaxServiceMachine machine = this.DataContext as FaxServiceMachine;
+            this.Users = machine == null ? null : machine.FaxUserList;
+        }
+
         private void userOrHandleCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // SelectionChanged already fires from SelectedIndex="0" during InitializeComponent,

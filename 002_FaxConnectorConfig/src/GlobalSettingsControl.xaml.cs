@@ -48,6 +48,39 @@ namespace FaxConnectorConfig
 
         #endregion
 
+        /// <summary>
+        /// Password boxes cannot be bound, so they are filled from the machine's configuration
+        /// here and write back on change. An unchanged password is not written, so showing the
+        /// panel does not mark the configuration modified.
+        /// </summary>
+        private void settingsControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            FaxServiceMachine machine = this.DataContext as FaxServiceMachine;
+            if (machine != null && machine.Configuration != null)
+            {
+                this.dmsPasswordBox.Password = machine.Configuration.OnBasePassword ?? string.Empty;
+                this.rightFaxPasswordBox.Password = machine.Configuration.RightFaxPassword ?? string.Empty;
+            }
+        }
+
+        private void dmsPasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            FaxServiceMachine machine = this.DataContext as FaxServiceMachine;
+            if (machine != null && machine.Configuration != null && (machine.Configuration.OnBasePassword ?? string.Empty) != this.dmsPasswordBox.Password)
+            {
+                machine.Configuration.OnBasePassword = this.dmsPasswordBox.Password;
+            }
+        }
+
+        private void rightFaxPasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            FaxServiceMachine machine = this.DataContext as FaxServiceMachine;
+            if (machine != null && machine.Configuration != null && (machine.Configuration.RightFaxPassword ?? string.Empty) != this.rightFaxPasswordBox.Password)
+            {
+                machine.Configuration.RightFaxPassword = this.rightFaxPasswordBox.Password;
+            }
+        }
+
         private void Test_Click(object sender, RoutedEventArgs e)
         {
             // Disabled first so further clicks cannot queue a second test while one is running.

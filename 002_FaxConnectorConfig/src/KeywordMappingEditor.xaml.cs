@@ -1,4 +1,5 @@
 using Meldanix.Integrations.Fax;
+using Meldanix.Localization;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -27,11 +28,21 @@ namespace FaxConnectorConfig
       // Setting the groups fills KeywordTypeCombo through its binding, and the default-selection
       // check below depends on that.
       KeywordTypeGroups = (this.DataContext as RuleViewModel).Machine.GetKeywordRecordMapForDocumentType(docTypeId);
+      // The mapping's current values are shown; a new mapping starts as a fax property. The
+      // record ID is the group's key in the map.
+      Static.IsChecked = mapping.Type == KeywordMapping.PropertyType.Static;
+      Dynamic.IsChecked = !Static.IsChecked;
+      if (Static.IsChecked == true)
+        StaticText.Text = mapping.FaxProperty;
+      else
+        FaxPropCombo.SelectedItem = mapping.FaxProperty;
+      KeywordTypeCombo.SelectedValue = mapping.RecordID;
       // If no group is selected, select the first one by default
       if (KeywordTypeCombo.SelectedIndex == -1 && KeywordTypeCombo.Items.Count > 0)
       {
         KeywordTypeCombo.SelectedIndex = 0;
       }
+      KeywordCombo.SelectedValue = mapping.ID;
     }
 
     public KeywordMapping Map
@@ -46,8 +57,20 @@ namespace FaxConnectorConfig
       set { SetValue(KeywordTypeGroupsProperty, value); }
     }
 
+    /// <summary>
+    /// Writes the choices back to the mapping. A static mapping keeps its text in FaxProperty.
+    /// </summary>
     private void OkClick(object sender, RoutedEventArgs e)
     {
+      if (KeywordCombo.SelectedValue == null)
+      {
+        MessageBox.Show(this, Strings.GetString("STR_RF_INVALID_KEYWORD_MAPPING"));
+        return;
+      }
+      Map.Type = Static.IsChecked == true ? KeywordMapping.PropertyType.Static : KeywordMapping.PropertyType.FaxProperty;
+      Map.FaxProperty = Static.IsChecked == true ? StaticText.Text : FaxPropCombo.SelectedItem as string;
+      Map.RecordID = (long)KeywordTypeCombo.SelectedValue;
+      Map.ID = (long)KeywordCombo.SelectedValue;
       this.DialogResult = true;
       this.Close();
     }

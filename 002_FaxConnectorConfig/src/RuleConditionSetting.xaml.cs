@@ -27,7 +27,9 @@ namespace FaxConnectorConfig
       dataItems = new ObservableCollection<RuleCondition.CompareValue>();
       dataItems.Add(new RuleCondition.CompareValue());
       InitializeComponent();
-      lstFaxproperty.SelectedIndex = 0;
+      // The fax properties come from the DataContext, which the caller sets after construction,
+      // so the property is selected once the window is loaded.
+      Loaded += delegate { lstFaxproperty.SelectedIndex = 0; };
       lstConditionType.SelectedIndex = 0;
     }
 
@@ -44,7 +46,7 @@ namespace FaxConnectorConfig
         dataItems.Add(value);
       }
       InitializeComponent();
-      lstFaxproperty.SelectedItem = editruleCondition.RightFaxProperty;
+      Loaded += delegate { lstFaxproperty.SelectedItem = editruleCondition.RightFaxProperty; };
       // The operator list holds enum names from Enum.GetNames, so both selection and parsing go
       // through the name string.
       lstConditionType.SelectedItem = editruleCondition.Operator.ToString();

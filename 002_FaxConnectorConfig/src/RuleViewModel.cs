@@ -206,7 +206,7 @@ namespace FaxConnectorConfig
             get { return Rule.ArchivalInfo.ScanQueue; }
             // The value must not be null, because its ID is read to update IsScanQueueSet. An ID
             // of 0 means no queue.
-            set { Rule.ArchivalInfo.ScanQueue = value; RaisePropertyChanged("ScanQueue"); IsScanQueueSet = (value.ID != 0); }
+            set { Rule.ArchivalInfo.ScanQueue = value; RaisePropertyChanged("ScanQueue"); IsScanQueueSet = (value.ID != 0); Machine.IsConfigurationDirty = true; }
         }
 
         public string ScanQueueName
@@ -231,7 +231,7 @@ namespace FaxConnectorConfig
             // ArchivalDocumentTypes and IsInitialStatusEnabled are derived from the queue, so both
             // are raised here. Without this, the document type list and the status selector keep
             // stale values.
-            set { ScanQueue.ID = value; RaisePropertyChanged("ScanQueueID"); RaisePropertyChanged("ArchivalDocumentTypes"); IsScanQueueSet = (value != 0); RaisePropertyChanged("IsInitialStatusEnabled"); }
+            set { ScanQueue.ID = value; RaisePropertyChanged("ScanQueueID"); RaisePropertyChanged("ArchivalDocumentTypes"); IsScanQueueSet = (value != 0); RaisePropertyChanged("IsInitialStatusEnabled"); Machine.IsConfigurationDirty = true; }
         }
 
         public bool IsScanQueueSet
