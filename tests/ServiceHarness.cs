@@ -17,7 +17,7 @@ namespace FaxConnector.Tests
     /// with the DMS stand-in started in this process and a copy of the fax server stand-in's
     /// sample data. Start writes config.xml when given a configuration.
     /// </summary>
-    internal sealed class ServiceHarness : IDisposable
+    public sealed class ServiceHarness : IDisposable
     {
         public const string Address = "net.tcp://localhost:8008/FaxConfigurationSvc";
         private static readonly string _baseFolder = AppDomain.CurrentDomain.BaseDirectory;
@@ -41,6 +41,7 @@ namespace FaxConnector.Tests
 
         public string Folder { get; private set; }
         public int DmsPort { get; private set; }
+        public string DmsUrl { get { return string.Format("http://127.0.0.1:{0}/", DmsPort); } }
         public string ServiceFolder { get { return Path.Combine(Folder, "service"); } }
         public string FaxFolder { get { return Path.Combine(Folder, "faxserver"); } }
         public string DmsFolder { get { return Path.Combine(Folder, "dms"); } }
@@ -55,7 +56,7 @@ namespace FaxConnector.Tests
         {
             FaxConnectorServiceConfiguration config = new FaxConnectorServiceConfiguration
             {
-                OnBaseURL = string.Format("http://127.0.0.1:{0}/", DmsPort), OnBaseUserName = "admin", OnBasePassword = "secret",
+                OnBaseURL = DmsUrl, OnBaseUserName = "admin", OnBasePassword = "secret",
                 ServerName = "FAXSERVER", RightFaxUserName = "ADMIN", RightFaxPassword = "secret",
                 PollingInterval = 10, ProcessOnStart = processOnStart
             };
@@ -69,7 +70,12 @@ namespace FaxConnector.Tests
             return config;
         }
 
-        public void Start(FaxConnectorServiceConfiguration config)
+        /// <summary>
+        /// Starts the service and connects to it with the callback (a new one when null); returns
+        /// once the service has built its servers, two seconds after its start, and has paused
+        /// unless it processes on start.
+        /// </summary>
+        public IRemoteConfiguraiton Start(FaxConnectorServiceConfiguration config, IClientCallback callback = null)
         {
             if (config != null)
             {
@@ -85,6 +91,20 @@ namespace FaxConnector.Tests
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             _process = Process.Start(start);
             WaitFor(() => { using (TcpClient client = new TcpClient()) { try { client.Connect("localhost", 8008); return true; } catch (SocketException) { return false; } } });
+            IRemoteConfiguraiton service = Connect(callback ?? new NoCallback());
+            WaitFor(() => service.GetServiceStatus().Status == System.ServiceProcess.ServiceControllerStatus.Paused || service.GetRulesEngineStatus() != null);
+            return service;
+        }
+
+        private class NoCallback : IClientCallback
+        {
+            public void FaxResetCompleted(int numberOfFaxesMarked)
+            {
+            }
+
+            public void SetActivity(string activityDetail)
+            {
+            }
         }
 
         public IRemoteConfiguraiton Connect(IClientCallback callback)

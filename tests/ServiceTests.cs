@@ -46,11 +46,7 @@ namespace FaxConnector.Tests
 
         private void start(FaxConnectorServiceConfiguration config)
         {
-            _harness.Start(config);
-            _service = _harness.Connect(_callback);
-            // The service builds its servers two seconds after it starts, then pauses unless it
-            // processes on start.
-            ServiceHarness.WaitFor(() => _service.GetServiceStatus().Status == ServiceControllerStatus.Paused || _service.GetRulesEngineStatus() != null);
+            _service = _harness.Start(config, _callback);
         }
 
         private RulesEngineStatus waitForPoll(long pollCount)
