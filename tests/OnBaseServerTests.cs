@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Xml.Linq;
 using DmsServer;
 using Meldanix.Integrations.Fax;
@@ -23,10 +21,7 @@ namespace FaxConnector.Tests
             // OnBaseServer logs its failures through Diagnostics.Log, which is null until the
             // service sets the event log.
             Diagnostics.EventLog = new System.Diagnostics.EventLog("Application");
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = ServiceHarness.FreePort();
             _server = new ApplicationServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dms.xml"), _storage);
             _server.Start(port);
             _url = string.Format("http://127.0.0.1:{0}/", port);

@@ -31,10 +31,7 @@ namespace FaxConnector.Tests
             copy(Path.GetFullPath(Path.Combine(_baseFolder, "../../../../001_Meldanix/src/FaxConnectorSvc/bin/Debug/net48")), ServiceFolder);
             File.Delete(Path.Combine(ServiceFolder, "config.xml"));
             copy(Path.Combine(_baseFolder, "FaxServerSample"), FaxFolder);
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            DmsPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            DmsPort = FreePort();
             _dms = new ApplicationServer(Path.Combine(_baseFolder, "dms.xml"), DmsFolder);
             _dms.Start(DmsPort);
         }
@@ -162,6 +159,18 @@ namespace FaxConnector.Tests
                 }
                 Thread.Sleep(200);
             }
+        }
+
+        /// <summary>
+        /// A loopback port that nothing listens on.
+        /// </summary>
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         private string LockFile { get { return Path.Combine(Folder, "service.lock"); } }
