@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://infragistics.com/Ribbon", "Infragistics.Windows.Ribbon")]
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 namespace Infragistics.Windows.Ribbon
 {
@@ -32,11 +33,17 @@ namespace Infragistics.Windows.Ribbon
 
     /// <summary>
     /// A tab control whose tabs are the ribbon tabs; the tabs of a contextual group join it when
-    /// the group is added.
+    /// the group is added. Its template (Themes/Generic.xaml) shows the application menu's items
+    /// to the left of the tab headers.
     /// </summary>
     public class XamRibbon : TabControl
     {
         private readonly ContextualTabGroupCollection _contextualTabGroups = new ContextualTabGroupCollection();
+
+        static XamRibbon()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(XamRibbon), new FrameworkPropertyMetadata(typeof(XamRibbon)));
+        }
 
         public XamRibbon()
         {
