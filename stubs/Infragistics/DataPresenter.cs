@@ -2,11 +2,13 @@
 // http://infragistics.com/DataPresenter), which NuGet does not serve: the presenter and data grid
 // with their field layouts and settings, records, the record cell area, and the string
 // customizers. The presenter is a list view over its data source: each field of the first field
-// layout becomes a column, each item a record whose row is a DataRecordCellArea.
+// layout, or without one each public property of the items, becomes a column, each item a record
+// whose row is a DataRecordCellArea.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -81,6 +83,15 @@ namespace Infragistics.Windows.DataPresenter
         private void show(IEnumerable source)
         {
             FieldLayout layout = this._fieldLayouts.FirstOrDefault();
+            if ((layout == null || layout.Fields.Count == 0) && source != null && source.Cast<object>().Any())
+            {
+                // Without fields, each public property of the items becomes one.
+                layout = new FieldLayout();
+                foreach (PropertyInfo property in source.Cast<object>().First().GetType().GetProperties())
+                {
+                    layout.Fields.Add(new Field { Name = property.Name });
+                }
+            }
             if (layout != null && layout.Fields.Count > 0)
             {
                 GridView view = new GridView();
