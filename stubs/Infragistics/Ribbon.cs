@@ -127,7 +127,8 @@ namespace Infragistics.Windows.Ribbon
     }
 
     /// <summary>
-    /// Tabs shown only while the group is visible.
+    /// Tabs shown only while the group is visible; hiding the group moves the ribbon's selection
+    /// off its tabs.
     /// </summary>
     public class ContextualTabGroup
     {
@@ -153,6 +154,14 @@ namespace Infragistics.Windows.Ribbon
                 foreach (RibbonTabItem tab in this._tabs)
                 {
                     tab.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
+                }
+                // A hidden tab that was selected hands the selection to the ribbon's first visible
+                // tab.
+                RibbonTabItem selected = this._tabs.FirstOrDefault(tab => tab.IsSelected);
+                if (!value && selected != null)
+                {
+                    XamRibbon ribbon = (XamRibbon)ItemsControl.ItemsControlFromItemContainer(selected);
+                    ribbon.SelectedTab = ribbon.Tabs.OfType<RibbonTabItem>().FirstOrDefault(tab => tab.Visibility == Visibility.Visible);
                 }
             }
         }
