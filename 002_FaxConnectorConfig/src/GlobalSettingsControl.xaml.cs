@@ -55,6 +55,31 @@ namespace FaxConnectorConfig
         /// </summary>
         private void settingsControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            // Only the shown machine is listened to, so a replaced configuration (discard,
+            // import) fills the boxes again.
+            FaxServiceMachine oldMachine = e.OldValue as FaxServiceMachine;
+            if (oldMachine != null)
+            {
+                oldMachine.PropertyChanged -= machine_PropertyChanged;
+            }
+            FaxServiceMachine newMachine = e.NewValue as FaxServiceMachine;
+            if (newMachine != null)
+            {
+                newMachine.PropertyChanged += machine_PropertyChanged;
+            }
+            this.fillPasswords();
+        }
+
+        private void machine_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Configuration")
+            {
+                this.fillPasswords();
+            }
+        }
+
+        private void fillPasswords()
+        {
             FaxServiceMachine machine = this.DataContext as FaxServiceMachine;
             if (machine != null && machine.Configuration != null)
             {
