@@ -1,4 +1,4 @@
-// Compile-time stand-in for the data presenter of the Infragistics WPF suite (XAML namespace
+// Run-time stand-in for the data presenter of the Infragistics WPF suite (XAML namespace
 // http://infragistics.com/DataPresenter), which NuGet does not serve: the presenter and data grid
 // with their field layouts and settings, records, the record cell area, and the string
 // customizers. The presenter is a list view over its data source: each field of the first field

@@ -1,4 +1,4 @@
-// Compile-time stand-in for the editors of the Infragistics WPF suite (XAML namespace
+// Run-time stand-in for the editors of the Infragistics WPF suite (XAML namespace
 // http://infragistics.com/Editors), which NuGet does not serve: the value editor base classes with
 // their format provider, the date/time editor, and the editors' string customizer. The editors
 // are text boxes whose value is their parsed text and whose text shows a value set.

@@ -1,4 +1,4 @@
-// Compile-time stand-in for the ribbon controls of the Infragistics WPF suite (XAML namespace
+// Run-time stand-in for the ribbon controls of the Infragistics WPF suite (XAML namespace
 // http://infragistics.com/Ribbon), which NuGet does not serve: the window, its content host, the
 // ribbon with its tabs, groups, application menu and contextual tab groups, and the button tool
 // with its caption.
