@@ -1,4 +1,4 @@
-// Compile-time stand-in for the ribbon controls of the Infragistics WPF suite (XAML namespace
+// Run-time stand-in for the ribbon controls of the Infragistics WPF suite (XAML namespace
 // http://infragistics.com/Ribbon), which NuGet does not serve: the window, its content host, the
 // ribbon with its tabs, groups, application menu and contextual tab groups, and the button tool
 // with its caption.
@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://infragistics.com/Ribbon", "Infragistics.Windows.Ribbon")]
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 namespace Infragistics.Windows.Ribbon
 {
@@ -32,11 +33,17 @@ namespace Infragistics.Windows.Ribbon
 
     /// <summary>
     /// A tab control whose tabs are the ribbon tabs; the tabs of a contextual group join it when
-    /// the group is added.
+    /// the group is added. Its template (Themes/Generic.xaml) shows the application menu's items
+    /// to the left of the tab headers.
     /// </summary>
     public class XamRibbon : TabControl
     {
         private readonly ContextualTabGroupCollection _contextualTabGroups = new ContextualTabGroupCollection();
+
+        static XamRibbon()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(XamRibbon), new FrameworkPropertyMetadata(typeof(XamRibbon)));
+        }
 
         public XamRibbon()
         {
@@ -120,7 +127,8 @@ namespace Infragistics.Windows.Ribbon
     }
 
     /// <summary>
-    /// Tabs shown only while the group is visible.
+    /// Tabs shown only while the group is visible; hiding the group moves the ribbon's selection
+    /// off its tabs.
     /// </summary>
     public class ContextualTabGroup
     {
@@ -146,6 +154,14 @@ namespace Infragistics.Windows.Ribbon
                 foreach (RibbonTabItem tab in this._tabs)
                 {
                     tab.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
+                }
+                // A hidden tab that was selected hands the selection to the ribbon's first visible
+                // tab.
+                RibbonTabItem selected = this._tabs.FirstOrDefault(tab => tab.IsSelected);
+                if (!value && selected != null)
+                {
+                    XamRibbon ribbon = (XamRibbon)ItemsControl.ItemsControlFromItemContainer(selected);
+                    ribbon.SelectedTab = ribbon.Tabs.OfType<RibbonTabItem>().FirstOrDefault(tab => tab.Visibility == Visibility.Visible);
                 }
             }
         }
