@@ -81,6 +81,9 @@ namespace DmsServer
                 }
                 using (HttpListenerResponse http = context.Response)
                 {
+                    // Mono's listener drops a kept-alive connection after 15 s of rest, even as the
+                    // client sends its next request on it; each answer closes its connection.
+                    http.KeepAlive = false;
                     try
                     {
                         string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
