@@ -17,7 +17,7 @@ start)
     nohup mono "$dms/DmsServer.exe" 8090 "$dms/dms.xml" "$run/dms" > "$run/dms.log" 2>&1 &
     echo $! > "$run/dms.pid"
     cd "$service"
-    FAXSERVER_STUB_DATA="$run/faxserver" MONO_EVENTLOG_TYPE="local:$run/eventlog" MONO_IOMAP=all \
+    FAXSERVER_STUB_DATA="$run/faxserver" MONO_EVENTLOG_TYPE="local:$run/eventlog" MONO_IOMAP=all MONO_THREADS_PER_CPU=20 \
         nohup xvfb-run -a mono-service --no-daemon -l:"$run/service.lock" -d:"$service" FaxConnectorSvc.exe > "$run/service.log" 2>&1 &
     echo "Service starting: net.tcp://localhost:8008/FaxConfigurationSvc (DMS stand-in: http://127.0.0.1:8090/)"
     ;;
