@@ -36,9 +36,18 @@ namespace FaxConnector.Tests
                 this.Service = new ServiceHarness();
                 FaxConnectorServiceConfiguration config = this.Service.Configuration(false);
                 config.Rules[0] = ConfigurationTests.NewRule("Received");
-                this.Service.Start(config);
-                this.Machine = new FaxServiceMachine("localhost");
-                this.Machine.Connect();
+                try
+                {
+                    this.Service.Start(config);
+                    this.Machine = new FaxServiceMachine("localhost");
+                    this.Machine.Connect();
+                }
+                catch
+                {
+                    // xunit disposes no fixture whose constructor failed.
+                    this.Service.Dispose();
+                    throw;
+                }
             }
 
             public ServiceHarness Service { get; private set; }

@@ -7,21 +7,20 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
-using DmsServer;
 using Meldanix.Integrations.Fax;
 
 namespace FaxConnector.Tests
 {
     /// <summary>
-    /// FaxConnectorSvc.exe as it runs here: a copy of its output folder under mono-service in Xvfb,
-    /// with the DMS stand-in started in this process and a copy of the fax server stand-in's
-    /// sample data. Start writes config.xml when given a configuration.
+    /// FaxConnectorSvc.exe as it runs here (see service.sh): a copy of its output folder under
+    /// mono-service in Xvfb, with the DMS stand-in in a process of its own and a copy of the fax
+    /// server stand-in's sample data. Start writes config.xml when given a configuration.
     /// </summary>
     public sealed class ServiceHarness : IDisposable
     {
         public const string Address = "net.tcp://localhost:8008/FaxConfigurationSvc";
         private static readonly string _baseFolder = AppDomain.CurrentDomain.BaseDirectory;
-        private readonly ApplicationServer _dms;
+        private readonly Process _dms;
         private readonly List<ICommunicationObject> _channels = new List<ICommunicationObject>();
         private Process _process;
 
@@ -32,8 +31,8 @@ namespace FaxConnector.Tests
             File.Delete(Path.Combine(ServiceFolder, "config.xml"));
             copy(Path.Combine(_baseFolder, "FaxServerSample"), FaxFolder);
             DmsPort = FreePort();
-            _dms = new ApplicationServer(Path.Combine(_baseFolder, "dms.xml"), DmsFolder);
-            _dms.Start(DmsPort);
+            _dms = Process.Start(new ProcessStartInfo("mono", string.Format("DmsServer.exe {0} dms.xml {1}", DmsPort, DmsFolder)) { WorkingDirectory = _baseFolder, UseShellExecute = false });
+            WaitFor(() => Listening(DmsPort));
         }
 
         public string Folder { get; private set; }
@@ -78,7 +77,9 @@ namespace FaxConnector.Tests
             {
                 File.WriteAllText(Path.Combine(ServiceFolder, "config.xml"), config.SaveToXML());
             }
-            ProcessStartInfo start = new ProcessStartInfo("xvfb-run", string.Format("-a mono-service --no-daemon -l:{0} -d:{1} FaxConnectorSvc.exe", LockFile, ServiceFolder))
+            // setsid: xvfb-run, Xvfb and mono-service form one process group whose id is the
+            // started process's.
+            ProcessStartInfo start = new ProcessStartInfo("setsid", string.Format("xvfb-run -a mono-service --no-daemon -l:{0} -d:{1} FaxConnectorSvc.exe", LockFile, ServiceFolder))
             {
                 WorkingDirectory = ServiceFolder,
                 UseShellExecute = false
@@ -86,8 +87,9 @@ namespace FaxConnector.Tests
             start.EnvironmentVariables["FAXSERVER_STUB_DATA"] = FaxFolder;
             start.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + EventLogFolder;
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["MONO_THREADS_PER_CPU"] = "20";
             _process = Process.Start(start);
-            WaitFor(() => { using (TcpClient client = new TcpClient()) { try { client.Connect("localhost", 8008); return true; } catch (SocketException) { return false; } } });
+            WaitFor(() => Listening(8008));
             IRemoteConfiguraiton service = Connect(callback ?? new NoCallback());
             WaitFor(() => service.GetServiceStatus().Status == System.ServiceProcess.ServiceControllerStatus.Paused || service.GetRulesEngineStatus() != null);
             return service;
@@ -142,9 +144,11 @@ namespace FaxConnector.Tests
         {
             if (!Stop())
             {
-                _process.Kill();
+                Process.Start("kill", "-KILL -- -" + _process.Id).WaitForExit();
+                _process.WaitForExit();
             }
-            _dms.Stop();
+            _dms.Kill();
+            _dms.WaitForExit();
             Directory.Delete(Folder, true);
         }
 
@@ -159,6 +163,15 @@ namespace FaxConnector.Tests
                 }
                 Thread.Sleep(200);
             }
+        }
+
+        /// <summary>
+        /// Whether a socket listens on the port, read from the kernel's table without connecting:
+        /// a probe connection would count as a client session of the service.
+        /// </summary>
+        public static bool Listening(int port)
+        {
+            return File.ReadAllLines("/proc/net/tcp").Any(line => line.Contains(string.Format(":{0:X4} 00000000:0000 0A", port)));
         }
 
         /// <summary>
