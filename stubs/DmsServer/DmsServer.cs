@@ -81,8 +81,9 @@ namespace DmsServer
                 }
                 using (HttpListenerResponse http = context.Response)
                 {
-                    // Mono's listener drops a kept-alive connection after 15 s of rest, even as the
-                    // client sends its next request on it; each answer closes its connection.
+                    // Mono's listener closes a kept-alive connection by a pool timer 15 s after its
+                    // answer, even when the next request came in before and waits for a pool
+                    // thread; so each answer closes its connection.
                     http.KeepAlive = false;
                     try
                     {
