@@ -85,6 +85,13 @@ namespace FaxConnector.Tests
             write(helper, file, "page two");
             Assert.Equal("page two", read(helper, file));
 
+            // A helper that has read another's file writes with that file's key.
+            string second = Path.Combine(_folder, "second.bin");
+            TempFileEncryptionHelper other = new TempFileEncryptionHelper(DataProtectionScope.CurrentUser);
+            Assert.Equal("page two", read(other, file));
+            write(other, second, "page three");
+            Assert.Equal("page three", read(new TempFileEncryptionHelper(DataProtectionScope.CurrentUser), second));
+
             byte[] bytes = File.ReadAllBytes(file);
             bytes[1] = 9; // the protection scope
             File.WriteAllBytes(file, bytes);

@@ -44,7 +44,7 @@ namespace Meldanix.Security.Cryptography.Legacy
         {
             using (ICryptoTransform enc = this._aes.CreateEncryptor())
             {
-                byte[] inArray = ASCIIEncoding.ASCII.GetBytes(sIn);
+                byte[] inArray = Encoding.UTF8.GetBytes(sIn);
                 return Convert.ToBase64String(enc.TransformFinalBlock(inArray, 0, inArray.Length));
             }
         }
@@ -60,7 +60,7 @@ namespace Meldanix.Security.Cryptography.Legacy
             {
                 byte[] convBytes = Convert.FromBase64String(sIn);
                 byte[] outArray = dec.TransformFinalBlock(convBytes, 0, convBytes.Length);
-                return ASCIIEncoding.ASCII.GetString(outArray);
+                return Encoding.UTF8.GetString(outArray);
             }
         }
 

@@ -305,7 +305,7 @@ namespace Meldanix.Security.Cryptography.Legacy
         /// </summary>
         /// <param name="base64IV">Value to convert, encoded in Base64</param>
         /// <returns>The converted byte array, if base64IV is not null and has a length greater than 0.  Else,
-        /// returns a default 8 byte array.</returns>
+        /// returns a zero array of the algorithm's block size.</returns>
         private byte[] getIVBytes(string base64IV)
         {
             byte[] valBytes;
@@ -316,7 +316,7 @@ namespace Meldanix.Security.Cryptography.Legacy
             }
             else
             {
-                valBytes = new byte[8];
+                valBytes = new byte[_csp.BlockSize / 8];
             }
             return valBytes;
         }
@@ -341,6 +341,8 @@ namespace Meldanix.Security.Cryptography.Legacy
         /// <returns>Stream wrapped for encryption.</returns>
         public Stream WrapStreamForEncryption(Stream stream, byte[] iv)
         {
+            _csp.Padding = _padding;
+            _csp.Mode = _cipher;
             return new CryptoStream(stream, _csp.CreateEncryptor(_key, iv), CryptoStreamMode.Write);
         }
 
@@ -352,6 +354,8 @@ namespace Meldanix.Security.Cryptography.Legacy
         /// <returns>Stream wrapped for decryption.</returns>
         public Stream WrapStreamForDecryption(Stream stream, byte[] iv)
         {
+            _csp.Padding = _padding;
+            _csp.Mode = _cipher;
             return new CryptoStream(stream, _csp.CreateDecryptor(_key, iv), CryptoStreamMode.Read);
         }
     }

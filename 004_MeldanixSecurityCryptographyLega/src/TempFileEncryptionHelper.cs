@@ -256,6 +256,7 @@ namespace Meldanix.Security.Cryptography.Legacy
 
             byte[] protectedKey = reader.ReadBytes(lengthOfProtectedKey);
             _key = ProtectedData.Unprotect(protectedKey, Passwords.DPAPIEntropy.Bytes, _protectionScope);
+            _protectedKey = protectedKey;
 
             UInt16 ivLength = reader.ReadUInt16();
             if (ivLength != IV_SIZE)
