@@ -79,19 +79,26 @@ namespace FaxConnector.Tests
             office.Permissions.AddPermission(new PermissionObject("Sales", "SALES", ""));
             office.Permissions.AddPermission(new PermissionObject("Carol Cole", "CAROL", "SUPPORT"));
             FaxRule received = ConfigurationTests.NewRule("Received");
+            // A replaced permission set leaves none of its groups behind.
+            received.Permissions.PermissionObjects = new HashSet<PermissionObject> { new PermissionObject("Support", "SUPPORT", "") };
+            received.Permissions.PermissionObjects = new HashSet<PermissionObject>();
             received.Permissions.AddPermission(new PermissionObject("Sales", "SALES", ""));
+            FaxRule.RuleCondition notFrom = new FaxRule.RuleCondition { Operator = FaxRule.RuleCondition.RuleOperator.NotEquals, RightFaxProperty = "FromName" };
+            notFrom.CompareValues.Add(new FaxRule.RuleCondition.CompareValue("Northwind Supplies"));
+            notFrom.CompareValues.Add(new FaxRule.RuleCondition.CompareValue("Contoso Ltd"));
+            received.Conditions.Add(notFrom);
             config.Rules.Add(office);
             config.Rules.Add(received);
 
             RulesEngine engine;
             // 103 is already imported; 104 has status 3; CAROL's 106 matches only the rule that
-            // does not grant her.
+            // does not grant her; 102 is from Northwind Supplies.
             Assert.Equal(new object[] { 101, 102, 108, 104, 107, 105, 106 }, Poll(config, out engine));
 
             var queue = (Dictionary<FaxRule.ArchivalSettings, List<IFax>>)typeof(RulesEngine).GetField("_archiveQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(engine);
             Assert.Equal(2, queue.Count);
             Assert.Equal(new object[] { 101, 107, 105 }, queue[office.ArchivalInfo].Select(fax => fax.Handle));
-            Assert.Equal(new object[] { 102, 108 }, queue[received.ArchivalInfo].Select(fax => fax.Handle));
+            Assert.Equal(new object[] { 108 }, queue[received.ArchivalInfo].Select(fax => fax.Handle));
             Assert.Equal(new long[] { 4, 4, 7 }, new[] { engine.Status.TotalUserCount, engine.Status.CurrentUserCount, engine.Status.FaxesProcessed });
         }
 

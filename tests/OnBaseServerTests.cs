@@ -89,15 +89,18 @@ namespace FaxConnector.Tests
         }
 
         [Fact]
-        public void AFaxWithoutImagesIsNotArchived()
+        public void AFaxWithoutImagesOrWhoseUploadFailsIsNotArchived()
         {
             TestFax empty = new TestFax("F1", null);
+            BreakingStream breaking = new BreakingStream();
+            TestFax broken = new TestFax("F3", null) { Attachment = breaking };
             FaxRule.ArchivalSettings settings = archivalSettings(new FaxRule.ArchivalSettings.OnBaseScanQueue(), 0);
 
-            List<IFax> notArchived = new OnBaseServer(_url, "admin", "secret").ArchiveFaxes(engine(), settings, new List<IFax> { empty, new TestFax("F2", new byte[] { 2 }) });
+            List<IFax> notArchived = new OnBaseServer(_url, "admin", "secret").ArchiveFaxes(engine(), settings, new List<IFax> { empty, broken, new TestFax("F2", new byte[] { 2 }) });
 
-            Assert.Equal(new IFax[] { empty }, notArchived);
-            Assert.False(empty.Marked);
+            Assert.Equal(new IFax[] { empty, broken }, notArchived);
+            Assert.False(empty.Marked || broken.Marked);
+            Assert.True(breaking.Disposed);
             XElement document = Assert.Single(XElement.Load(Path.Combine(_storage, "index.xml")).Elements("document"));
             Assert.Null(document.Attribute("batch"));
         }
@@ -135,7 +138,8 @@ namespace FaxConnector.Tests
             }
 
             public object Handle { get; private set; }
-            public List<Stream> Attachments { get { return _image == null ? new List<Stream>() : new List<Stream> { new MemoryStream(_image) }; } }
+            public Stream Attachment { get; set; }
+            public List<Stream> Attachments { get { return Attachment != null ? new List<Stream> { Attachment } : _image == null ? new List<Stream>() : new List<Stream> { new MemoryStream(_image) }; } }
             public string XML { get { return "<fax handle=\"" + Handle + "\" />"; } }
             public bool Marked { get; private set; }
             public void Mark() { Marked = true; }
@@ -143,6 +147,31 @@ namespace FaxConnector.Tests
             public DateTime Date { get { return DateTime.Today; } }
             public int Status { get { return 6; } }
             public void Dispose() { }
+        }
+
+        /// <summary>
+        /// An image whose reading breaks off after its first chunk.
+        /// </summary>
+        private class BreakingStream : MemoryStream
+        {
+            public BreakingStream() : base(new byte[40000]) { }
+
+            public bool Disposed { get; private set; }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                if (Position > 0)
+                {
+                    throw new IOException("The connection to the image share was lost.");
+                }
+                return base.Read(buffer, offset, count);
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                Disposed = true;
+                base.Dispose(disposing);
+            }
         }
     }
 }

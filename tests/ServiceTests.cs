@@ -232,7 +232,7 @@ namespace FaxConnector.Tests
             config.OnBasePassword = "wrong";
             start(config);
 
-            ServiceHarness.WaitFor(() => _harness.EventLogText().Contains("An exception was thrown during execution of the rules"));
+            ServiceHarness.WaitFor(() => _harness.EventLogText().Contains("Could not archive the following faxes"));
 
             ServiceStatus status = _service.GetServiceStatus();
             Assert.Equal(new[] { ServerStatus.Invalid, ServerStatus.Valid }, new[] { status.DMSStatus, status.FaxStatus });

@@ -244,9 +244,15 @@ namespace FaxConnectorSvc
                     _dmsServer = new OnBaseServer(_configuration);
                     OnBaseServer dmsServerRulesEngine = new OnBaseServer(_configuration);
                     IFaxServer faxServerRulesEngine = (IFaxServer)_factoryMethod.Invoke(null, new object[] { _configuration }); 
+                    disposeFaxServer();
                     _faxServer = (IFaxServer)_factoryMethod.Invoke(null, new object[] { _configuration });
                     _serviceStatus.DMSStatus = _dmsServer.Ping();
                     _serviceStatus.FaxStatus = _faxServer.Ping();
+                    if (_rulesEngine != null)
+                    {
+                        _rulesEngine.ActivityChanged -= ActivityChanged;
+                        _rulesEngine.Dispose();
+                    }
                     _rulesEngine = new RulesEngine(faxServerRulesEngine, dmsServerRulesEngine, _configuration);
                     _rulesEngine.ActivityChanged += ActivityChanged;
 
@@ -272,6 +278,17 @@ namespace FaxConnectorSvc
             }
             return retVal;
         }
+
+        /// <summary>
+        /// Closes the connection of the fax server that is about to be replaced.
+        /// </summary>
+        private void disposeFaxServer()
+        {
+            if (_faxServer != null)
+            {
+                _faxServer.Dispose();
+            }
+        }
         #endregion
 
         /// <summary>
@@ -288,6 +305,7 @@ namespace FaxConnectorSvc
                 if (_rulesEngine != null)
                 {
                     _dmsServer = new OnBaseServer(_rulesEngine.Configuration);
+                    disposeFaxServer();
                     _faxServer = (IFaxServer)_factoryMethod.Invoke(null, new object[] { _rulesEngine.Configuration });
                 }
             }
@@ -323,6 +341,7 @@ namespace FaxConnectorSvc
                     RightFaxUserName = rightFaxUserName,
                     RightFaxPassword = rightFaxPassword,
                 };
+                disposeFaxServer();
                 _faxServer = (IFaxServer)_factoryMethod.Invoke(null, new object[] { faxConfig });
                 _serviceStatus.FaxStatus = _faxServer.Ping();
                 _serviceStatus.DMSStatus = _dmsServer.Ping();
@@ -418,6 +437,7 @@ namespace FaxConnectorSvc
                 // it is already an xml doc
                 _serviceStatus = new ServiceStatus();
                 _dmsServer = new OnBaseServer(retVal);
+                disposeFaxServer();
                 _faxServer = (IFaxServer)_factoryMethod.Invoke(null, new object[] { retVal });
                 _serviceStatus.DMSStatus = _dmsServer.Ping();
                 _serviceStatus.FaxStatus = _faxServer.Ping();

@@ -185,9 +185,10 @@ namespace Meldanix.Integrations.Fax
                 }
                 set
                 {
-                    // The parent map is added to but not cleared here, so IDs from an earlier set
-                    // remain.
+                    // The parent map is rebuilt from the new set, so no parent of an earlier set
+                    // remains.
                     this.permissionsMap = value;
+                    this.parentPermissionMap.Clear();
                     foreach (PermissionObject item in this.permissionsMap)
                     {
                         if (string.IsNullOrEmpty(item.ParentID))
@@ -252,7 +253,7 @@ namespace Meldanix.Integrations.Fax
                 bool conditionPassed = false;
 
                 // The compare values are combined with OR: the first value that passes ends the
-                // loop.
+                // loop. NotEquals combines them with AND.
                 foreach (CompareValue compareValue in this.CompareValues)
                 {
                     // Empty compare values are skipped, so a condition whose values are all empty
@@ -320,10 +321,11 @@ namespace Meldanix.Integrations.Fax
                             }
                             break;
                         case RuleOperator.NotEquals:
-                            // NotEquals is tested per value and the results are ORed, so with two
-                            // different values any fax passes.
+                            // NotEquals passes only when the value differs from every compare
+                            // value, so the first equal value fails the condition.
                             conditionPassed = string.Compare(faxPropertyValue, compareValue.Value, true) == 0 ? false : true;
-                            break;
+                            if (!conditionPassed) return false;
+                            continue;
                         case RuleOperator.Equals:
                         // Any unlisted operator value is treated as a case-insensitive equality
                         // check.

@@ -97,31 +97,42 @@ namespace Meldanix.Integrations.Fax
             ElementList docData = new ElementList();
             docData.CollectionType = "fileHandles";
             Guid g = new Guid();
-            foreach (System.IO.Stream fileStream in fileStreamList)
+            try
             {
-                // The first chunk sends an empty handle. Each later chunk sends the handle
-                // returned for the chunk before it.
-                string fileHandle = string.Empty;
-                Int32 bytesRead;
-                // A stream with no data sends no request, and an element with an empty handle is
-                // still added for it.
-                while ((bytesRead = fileStream.Read(_buffer, 0, _buffer.Length)) > 0)
+                foreach (System.IO.Stream fileStream in fileStreamList)
                 {
-                    Request uploadRequest = createRequest("UploadFileData");
-                    uploadRequest.AddParameter("fhId", fileHandle);
-                    uploadRequest.AddParameter("gId", g.ToString());
-                    uploadRequest.AddParameter("fName", "temp." + extension);
-                    string b64 = Convert.ToBase64String(_buffer, 0, bytesRead);
-                    uploadRequest.AddParameter("fd", b64);
-                    Response uploadResponse = executeRequest(uploadRequest);
-                    fileHandle = ((((ParameterizedObject)uploadResponse).Parameters.Values["fhId"]) as String);
+                    // The first chunk sends an empty handle. Each later chunk sends the handle
+                    // returned for the chunk before it.
+                    string fileHandle = string.Empty;
+                    Int32 bytesRead;
+                    // A stream with no data sends no request, and an element with an empty handle is
+                    // still added for it.
+                    while ((bytesRead = fileStream.Read(_buffer, 0, _buffer.Length)) > 0)
+                    {
+                        Request uploadRequest = createRequest("UploadFileData");
+                        uploadRequest.AddParameter("fhId", fileHandle);
+                        uploadRequest.AddParameter("gId", g.ToString());
+                        uploadRequest.AddParameter("fName", "temp." + extension);
+                        string b64 = Convert.ToBase64String(_buffer, 0, bytesRead);
+                        uploadRequest.AddParameter("fd", b64);
+                        Response uploadResponse = executeRequest(uploadRequest);
+                        fileHandle = ((((ParameterizedObject)uploadResponse).Parameters.Values["fhId"]) as String);
+                    }
+                    Element docElement = new Element();
+                    docElement.Properties.Add("fhId", fileHandle);
+                    docElement.Name = "fileHandle";
+                    docData.Add(docElement);
+                    // The streams are disposed here, so callers must not use them after this call.
+                    fileStream.Dispose();
                 }
-                Element docElement = new Element();
-                docElement.Properties.Add("fhId", fileHandle);
-                docElement.Name = "fileHandle";
-                docData.Add(docElement);
-                // The streams are disposed here, so callers must not use them after this call.
-                fileStream.Dispose();
+            }
+            finally
+            {
+                // A failed upload leaves no stream of the list open.
+                foreach (System.IO.Stream fileStream in fileStreamList)
+                {
+                    fileStream.Dispose();
+                }
             }
             return docData;
         }
@@ -276,12 +287,27 @@ namespace Meldanix.Integrations.Fax
                         Diagnostics.Log.WriteEntry(string.Format("Failed to open fax image for fax handle '{0}'. Fax was not archived. \nInner Exception:{1}\nStack Trace:{2}",
                             fax.Handle, e.InnerException, e.StackTrace), System.Diagnostics.EventLogEntryType.Error, 2);
                         engine.Activity = string.Format("Failed to open fax image for fax handle '{0}'. Fax was not archived. See Event Log for details.", fax.Handle);
+                        foreach (Stream fs in streamList)
+                        {
+                            fs.Dispose();
+                        }
                         faxesNotProcessed.Add(fax);
                         continue;
                     }
 
                     // Upload fax image files
-                    ElementList fileHandles = uploadFilesAndDispose(streamList, "tiff");
+                    ElementList fileHandles;
+                    try
+                    {
+                        fileHandles = uploadFilesAndDispose(streamList, "tiff");
+                    }
+                    catch (Exception e)
+                    {
+                        Diagnostics.Log.WriteEntry(string.Format("Failed to upload fax image for fax handle '{0}'. Fax was not archived. \nInner Exception:{1}\nStack Trace:{2}",
+                            fax.Handle, e.Message, e.StackTrace), System.Diagnostics.EventLogEntryType.Error, 3);
+                        faxesNotProcessed.Add(fax);
+                        continue;
+                    }
 
                     // Create structure for keyword records
                     ElementList keywordRecords = new ElementList();
@@ -405,11 +431,20 @@ namespace Meldanix.Integrations.Fax
         {
             // Convert fax xml into streams
             List<System.IO.Stream> streamList = new List<System.IO.Stream>();
-            MemoryStream stream = new MemoryStream(UTF8Encoding.Default.GetBytes(fax.XML));
+            MemoryStream stream = new MemoryStream(UTF8Encoding.UTF8.GetBytes(fax.XML));
             streamList.Add(stream);
 
             // Upload the files to the server
-            ElementList fileHandles = this.uploadFilesAndDispose(streamList, "xml");
+            ElementList fileHandles;
+            try
+            {
+                fileHandles = this.uploadFilesAndDispose(streamList, "xml");
+            }
+            catch (Exception e)
+            {
+                Diagnostics.Log.WriteEntry(string.Format("Failed to upload the XML of fax handle '{0}'.\nMessage:{1}\nStack Trace{2}", fax.Handle, e.Message, e.StackTrace), System.Diagnostics.EventLogEntryType.Error, 3);
+                return;
+            }
 
             // Store document - do not set batch ID
             ElementList keywordRecords = new ElementList();
@@ -429,7 +464,7 @@ namespace Meldanix.Integrations.Fax
             krElement.Properties.Add("kList", keywordList);
             keywordRecords.Add(krElement);
             // A batch ID of 0 with history set stores the XML outside any scan queue. The result
-            // is ignored, and a failure is only logged inside storeDocument.
+            // is ignored, and a failure is only logged, here or inside storeDocument.
             this.storeDocument(fileHandles, keywordRecords, settings, 0, true);
         }
 
@@ -479,6 +514,7 @@ namespace Meldanix.Integrations.Fax
             catch (Exception e)
             {
                 Exception ex = new Exception("Failed retrieve KeywordRecordList from Document Management System. Verify DMS credentials are correct and that the application server is running.", e);
+                Diagnostics.Log.WriteEntry(ex.Message + "\nMessage:\n" + e.Message, System.Diagnostics.EventLogEntryType.Error, 6);
             }
             return list;
         }
@@ -547,6 +583,7 @@ namespace Meldanix.Integrations.Fax
                 catch (Exception e)
                 {
                     Exception ex = new Exception("Failed retrieve Document Types from Document Management System. Verify DMS credentials are correct and that the application server is running.", e);
+                    Diagnostics.Log.WriteEntry(ex.Message + "\nMessage:\n" + e.Message, System.Diagnostics.EventLogEntryType.Error, 6);
                 }
                 return _DocumentTypes;
             }
@@ -582,6 +619,7 @@ namespace Meldanix.Integrations.Fax
                 catch (Exception e)
                 {
                     Exception ex = new Exception("Failed retrieve Scan Queues from Document Management System. Verify DMS credentials are correct and that the application server is running.", e);
+                    Diagnostics.Log.WriteEntry(ex.Message + "\nMessage:\n" + e.Message, System.Diagnostics.EventLogEntryType.Error, 6);
                 }
                 return _scanQueueList;
             }

@@ -6,7 +6,7 @@ using System.Text;
 using System.Runtime.InteropServices;
 namespace Meldanix.Integrations.Fax
 {
-    public class RulesEngine
+    public class RulesEngine : IDisposable
     {
         /// <summary>
         /// Delegate for an activity state change.
@@ -49,6 +49,14 @@ namespace Meldanix.Integrations.Fax
             // The abort flag is static, so stopping any engine instance stops processing in every
             // instance.
             RulesEngine._abort = true;
+        }
+        /// <summary>
+        /// Ends the timer of this engine and closes the connection of its fax server.
+        /// </summary>
+        public void Dispose()
+        {
+            this._workTimer.Dispose();
+            this._rightFaxServer.Dispose();
         }
         /// <summary>
         /// Gets or sets the current activity of this rules engine.
@@ -138,11 +146,12 @@ namespace Meldanix.Integrations.Fax
 
                 if (timerLockTaken)
                 {
-                    Monitor.Exit(_timerLock);
                     // The status is reset only by the run that took the lock, so a skipped tick
-                    // leaves it alone.
+                    // leaves it alone, and before the lock is released, so the next run's status
+                    // is its own.
                     this._status.CurrentUserCount = 0;
                     this._status.Action = RulesEngineAction.Idle;
+                    Monitor.Exit(_timerLock);
                 }
             }
         }
