@@ -260,6 +260,10 @@ namespace FaxConnectorConfig
                         _tempFiles.Add(tempFile);
                         // Opens the file with whatever program is associated with .xml.
                         var childProcess = Process.Start(tempFile);
+                        if (childProcess != null)
+                        {
+                            childProcess.Dispose();
+                        }
                     }
                     else
                     {

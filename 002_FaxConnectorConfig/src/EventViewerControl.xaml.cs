@@ -25,8 +25,8 @@ namespace FaxConnectorConfig
         /// </summary>
         public void LoadEventEntries()
         {
-            // Any failure, such as an error reading the log from the machine, is swallowed, and
-            // the grid keeps whatever it showed before.
+            // Any failure, such as an error reading the log from the machine, empties the grid and
+            // is reported.
             try
             {
                 // Only a FaxServiceMachine DataContext loads entries. Any other DataContext leaves
@@ -41,8 +41,10 @@ namespace FaxConnectorConfig
                     presentEvents.SetBinding(Infragistics.Windows.DataPresenter.XamDataPresenter.DataSourceProperty, myBinding);
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                presentEvents.DataSource = null;
+                MessageBox.Show(Window.GetWindow(this), string.Format(Strings.GetString("STR_RF_EVENT_LOG") + "\n" + Strings.GetString("STR_RF_EXCEPTION") + "\n{0}", ex.Message), Strings.GetString("STR_RF_ERROR"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

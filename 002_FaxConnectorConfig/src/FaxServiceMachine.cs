@@ -17,7 +17,7 @@ namespace FaxConnectorConfig
     [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Single, UseSynchronizationContext = false)]
     public class FaxServiceMachine : INotifyPropertyChanged, IRemoteConfiguraitonCallback
     {
-        private static List<string> _faxProperties = null;
+        private List<string> _faxProperties = null;
         /// <summary>
         /// This delegate is what we use to report completeion information from 
         /// server for the call to "Fax Reset"
@@ -303,8 +303,7 @@ namespace FaxConnectorConfig
         {
             get
             {
-                // This cache is static, so every FaxServiceMachine shares it. clearCache on any
-                // instance empties it for all of them.
+                // Each FaxServiceMachine keeps its own machine's fax properties.
                 if (_faxProperties == null)
                 {
                     _faxProperties = this._proxy.GetFaxProperties();

@@ -75,7 +75,7 @@ namespace FaxConnectorConfig
                     int assemIdx = xamlUri.IndexOf(";");
                     if (strIdx > -1 && assemIdx > -1 && assemIdx > strIdx)
                     {
-                        string assemblyName = xamlUri.Substring(strIdx + 1, assemIdx - 1);
+                        string assemblyName = xamlUri.Substring(strIdx + 1, assemIdx - strIdx - 1);
                         if (!string.IsNullOrEmpty(assemblyName))
                         {
                             var assembly = Assembly.Load(assemblyName);

@@ -100,10 +100,10 @@ namespace FaxConnectorConfig
 
 		private void Current_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
 		{
-            // The type is compared exactly, so a subclass of any type listed here is not matched,
-            // stays unhandled and falls through to the default crash behaviour.
+            // Every communication failure derives from CommunicationException, so its subclasses
+            // (endpoint not found, typed faults) are matched too.
             Type exceptionType = e.Exception.GetType();
-            if (exceptionType == typeof(CommunicationException) ||
+            if (e.Exception is CommunicationException ||
                 exceptionType == typeof(FaultException) ||
                 exceptionType == typeof(ProtocolException) ||
                 exceptionType == typeof(CommunicationObjectFaultedException) ||

@@ -211,10 +211,9 @@ namespace FaxConnectorConfig
           // With no non-empty values, the WHERE part is left out entirely.
           if (!String.IsNullOrEmpty(orClause))
           {
-            // Drops the trailing separator by length. Four characters match it only while the
-            // localized OR text is two characters long; for example, "10 OR 20 OR " becomes "10 OR
-            // 20".
-            orClause = orClause.Substring(0, orClause.Length - 4);
+            // Drops the trailing separator, the localized OR text with a space on each side; for
+            // example, "10 OR 20 OR " becomes "10 OR 20".
+            orClause = orClause.Substring(0, orClause.Length - Strings.GetString("STR_RF_OR").Length - 2);
             orClause = startOfOrClause + orClause;
           }
           condition += orClause;

@@ -58,7 +58,6 @@ namespace FaxConnectorConfig
                 {
                     if (other.Enumeration == this.Enumeration)
                     {
-                        other.Name = this.Name;
                         retVal = true;
                     }
                 }
@@ -67,7 +66,7 @@ namespace FaxConnectorConfig
 
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return this.Enumeration.GetHashCode();
             }
         }
         /// <summary>

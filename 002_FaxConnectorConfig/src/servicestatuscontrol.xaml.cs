@@ -18,10 +18,10 @@ namespace FaxConnectorConfig
         private Timer refreshTimer = null;
         private TimerCallback callback = null;
         /// <summary>
-        /// Static, so one flag is shared by every instance; volatile so the wait loop in
-        /// StopPolling re-reads it on each pass.
+        /// One flag per instance; volatile so the wait loop in StopPolling re-reads it on each
+        /// pass.
         /// </summary>
-        private static volatile bool _timerRunning = false;
+        private volatile bool _timerRunning = false;
         #endregion //private fields
 
         #region Public Dependency Properties
@@ -67,12 +67,14 @@ namespace FaxConnectorConfig
         public void StopPolling()
         {
             refreshTimer.Dispose();
-            // Dispose stops new ticks but does not wait for a callback already running; this spins
-            // until that callback clears the flag.
+            // Dispose stops new ticks but does not wait for a callback already running; this waits
+            // until that callback clears the flag, running the dispatcher's queue meanwhile so that
+            // a callback waiting in Dispatcher.Invoke for this thread can finish.
             while (_timerRunning)
             {
                 // Do not exit until the timer stops
                 // This will prevent problems when unloading the app domain
+                Dispatcher.Invoke(DispatcherPriority.Background, (Action)(() => { }));
             }
 
             // Once this is null, parent changes no longer touch the timer.
