@@ -129,17 +129,15 @@ namespace FaxConnector.Tests
 
         private class TestFax : IFax
         {
-            private readonly byte[] _image;
-
             public TestFax(string handle, byte[] image)
             {
                 Handle = handle;
-                _image = image;
+                Attachment = image == null ? null : new MemoryStream(image);
             }
 
             public object Handle { get; private set; }
             public Stream Attachment { get; set; }
-            public List<Stream> Attachments { get { return Attachment != null ? new List<Stream> { Attachment } : _image == null ? new List<Stream>() : new List<Stream> { new MemoryStream(_image) }; } }
+            public List<Stream> Attachments { get { return Attachment == null ? new List<Stream>() : new List<Stream> { Attachment }; } }
             public string XML { get { return "<fax handle=\"" + Handle + "\" />"; } }
             public bool Marked { get; private set; }
             public void Mark() { Marked = true; }

@@ -100,19 +100,9 @@ namespace FaxConnectorConfig
 
 		private void Current_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
 		{
-            // Every communication failure derives from CommunicationException, so its subclasses
-            // (endpoint not found, typed faults) are matched too.
-            Type exceptionType = e.Exception.GetType();
-            if (e.Exception is CommunicationException ||
-                exceptionType == typeof(FaultException) ||
-                exceptionType == typeof(ProtocolException) ||
-                exceptionType == typeof(CommunicationObjectFaultedException) ||
-                exceptionType == typeof(CommunicationObjectAbortedException) ||
-                exceptionType == typeof(ChannelTerminatedException) ||
-                exceptionType == typeof(QuotaExceededException) ||
-                exceptionType == typeof(MsmqException) ||
-                exceptionType == typeof(MessageHeaderException) ||
-                exceptionType == typeof(AddressAlreadyInUseException))
+            // Every communication failure derives from CommunicationException (faults, protocol,
+            // faulted or aborted channels, quotas, endpoint not found), so all of them are matched.
+            if (e.Exception is CommunicationException)
             {
                 string errorMessage = Strings.GetString("STR_RF_COMMUNICATION_ERROR") + "\n\n" +
                     e.Exception.GetType().ToString() + "\n\n\"" +

@@ -303,7 +303,7 @@ namespace Meldanix.Integrations.Fax
                     }
                     catch (Exception e)
                     {
-                        Diagnostics.Log.WriteEntry(string.Format("Failed to upload fax image for fax handle '{0}'. Fax was not archived. \nInner Exception:{1}\nStack Trace:{2}",
+                        Diagnostics.Log.WriteEntry(string.Format("Failed to upload fax image for fax handle '{0}'. Fax was not archived. \nMessage:{1}\nStack Trace:{2}",
                             fax.Handle, e.Message, e.StackTrace), System.Diagnostics.EventLogEntryType.Error, 3);
                         faxesNotProcessed.Add(fax);
                         continue;
