@@ -100,9 +100,18 @@ namespace FaxConnectorConfig
 
 		private void Current_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
 		{
-            // Every communication failure derives from CommunicationException (faults, protocol,
-            // faulted or aborted channels, quotas, endpoint not found), so all of them are matched.
-            if (e.Exception is CommunicationException)
+            // Each listed type is matched with its subclasses (endpoint not found, typed faults);
+            // QuotaExceededException and MsmqException do not derive from CommunicationException.
+            if (e.Exception is CommunicationException ||
+                e.Exception is FaultException ||
+                e.Exception is ProtocolException ||
+                e.Exception is CommunicationObjectFaultedException ||
+                e.Exception is CommunicationObjectAbortedException ||
+                e.Exception is ChannelTerminatedException ||
+                e.Exception is QuotaExceededException ||
+                e.Exception is MsmqException ||
+                e.Exception is MessageHeaderException ||
+                e.Exception is AddressAlreadyInUseException)
             {
                 string errorMessage = Strings.GetString("STR_RF_COMMUNICATION_ERROR") + "\n\n" +
                     e.Exception.GetType().ToString() + "\n\n\"" +
