@@ -28,7 +28,7 @@ namespace FaxConnectorSvc
         private FaxConnectorServiceConfiguration _configuration = null;
         private ServiceHost _serviceHost = null;
         private System.Threading.Timer _serviceStartedTimer = null;
-        private bool _processsOnStart = false;
+        private bool _processOnStart = false;
         private DateTime _startTime = DateTime.Now;
 
         private ServiceController _sc = null;
@@ -120,18 +120,18 @@ namespace FaxConnectorSvc
 
             startWCFServiceHost();
 
-            _serviceStartedTimer = new System.Threading.Timer(serviceLoaded, null, 2000, -1);
+            _serviceStartedTimer = new System.Threading.Timer(serviceLoaded, null, 2000, Timeout.Infinite);
         }
 
 
-        private void serviceLoaded(object sender)
+        private void serviceLoaded(object state)
         {
             if (initializeServiceObjects() == true)
             {
-                _processsOnStart = _configuration.ProcessOnStart;
+                _processOnStart = _configuration.ProcessOnStart;
             }
 
-            if (_processsOnStart)
+            if (_processOnStart)
             {
                 this.StartProcessing();
             }
@@ -145,11 +145,11 @@ namespace FaxConnectorSvc
         {
             try
             {
-                Uri baseAdress = new Uri("net.tcp://localhost:8008/FaxConfigurationSvc");
-                _serviceHost = new ServiceHost(this, new Uri[] { baseAdress });
+                Uri baseAddress = new Uri("net.tcp://localhost:8008/FaxConfigurationSvc");
+                _serviceHost = new ServiceHost(this, new Uri[] { baseAddress });
                 NetTcpBinding binding = new NetTcpBinding();
                 binding.ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
-                binding.MaxReceivedMessageSize = 2147483647;
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
 
                 ServiceEndpoint endPoint = _serviceHost.AddServiceEndpoint(typeof(IRemoteConfiguraiton), binding, "");
                 endPoint.Behaviors.Add(new ClientTrackerEndpointBehavior());
@@ -157,16 +157,16 @@ namespace FaxConnectorSvc
                 var operations = endPoint.Contract.Operations;
                 foreach (var operation in operations)
                 {
-                    var serializerBehavior = operation.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+                    var serializerBehavior = operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
                     if (serializerBehavior != null)
                         serializerBehavior.MaxItemsInObjectGraph = int.MaxValue;
                 }
                 _serviceHost.Open();
             }
-            catch (Exception ee)
+            catch (Exception ex)
             {
                 Diagnostics.Log.WriteEntry("FaxConnector Service failed to start WCF ServiceHost.", EventLogEntryType.Error, 9);
-                throw ee;
+                throw ex;
             }
         }
 
@@ -183,8 +183,8 @@ namespace FaxConnectorSvc
             }
             else
             {            
-                _processsOnStart = false;
-                _serviceStartedTimer.Change(1000, -1);                
+                _processOnStart = false;
+                _serviceStartedTimer.Change(1000, Timeout.Infinite);                
                 if (_configuration == null)
                 {
                     Diagnostics.Log.WriteEntry("Configuration is missing or invalid. Pausing Service.", EventLogEntryType.Warning, 10);
@@ -258,16 +258,16 @@ namespace FaxConnectorSvc
 
                     if (_serviceStatus.DMSStatus != ServerStatus.Valid || _serviceStatus.FaxStatus != ServerStatus.Valid)
                     {
-                        string faxError = string.Empty;
+                        string connectionErrors = string.Empty;
                         if (_serviceStatus.FaxStatus != ServerStatus.Valid)
                         {
-                            faxError += "Failed to connect to Fax Server\n";
+                            connectionErrors += "Failed to connect to Fax Server\n";
                         }
                         if (_serviceStatus.DMSStatus != ServerStatus.Valid)
                         {
-                            faxError += "Failed to connect to DMS Server\n";
+                            connectionErrors += "Failed to connect to DMS Server\n";
                         }
-                        Diagnostics.Log.WriteEntry(String.Format("FaxConnector Service failed to initialize service objects.\n{0}\nVerify Server Configuration Settings.", faxError), EventLogEntryType.Error, 13);
+                        Diagnostics.Log.WriteEntry(String.Format("FaxConnector Service failed to initialize service objects.\n{0}\nVerify Server Configuration Settings.", connectionErrors), EventLogEntryType.Error, 13);
                     }
                 }
             }
@@ -817,9 +817,7 @@ namespace FaxConnectorSvc
         /// <returns>null</returns>
         public List<string> GetFaxUsers()
         {
-            List<string> retVal = null;
-
-            return retVal;
+            return null;
         }
         /// <summary>
         /// Returns the xml for a given fax. This is called from the GUI to 
