@@ -209,7 +209,7 @@ namespace Meldanix.Integrations.Fax
             /// Matches any single non-digit character; replacing the matches with an empty string
             /// leaves only the digits.
             /// </summary>
-            private static Regex _onlyDigitsRegex = new Regex("[\\D]");
+            private static Regex _nonDigitRegex = new Regex("[\\D]");
             
             public RuleCondition()
             {
@@ -262,8 +262,8 @@ namespace Meldanix.Integrations.Fax
 
                     long longFaxPropertyValue;
                     bool faxPropertyValueParsed = long.TryParse(faxPropertyValue, out longFaxPropertyValue);
-                    long longCompareValConvertable;
-                    bool compareValueParsed = long.TryParse(compareValue.Value, out longCompareValConvertable);
+                    long longCompareValue;
+                    bool compareValueParsed = long.TryParse(compareValue.Value, out longCompareValue);
 
                     switch (this.Operator)
                     {
@@ -273,8 +273,8 @@ namespace Meldanix.Integrations.Fax
                         case RuleOperator.PhoneNumber:
                             // Comparing digits only means "(555) 123-4567" and "555.123.4567" both
                             // become "5551234567" and match.
-                            string strippedCompareValue = _onlyDigitsRegex.Replace(compareValue.Value, string.Empty);
-                            string strippedFaxPropValue = _onlyDigitsRegex.Replace(faxPropertyValue, string.Empty);
+                            string strippedCompareValue = _nonDigitRegex.Replace(compareValue.Value, string.Empty);
+                            string strippedFaxPropValue = _nonDigitRegex.Replace(faxPropertyValue, string.Empty);
 
                             conditionPassed = string.Compare(strippedFaxPropValue, strippedCompareValue, true) == 0 ? true : false;
                             break;
@@ -287,7 +287,7 @@ namespace Meldanix.Integrations.Fax
                             }
                             else
                             {
-                                conditionPassed = longFaxPropertyValue < longCompareValConvertable;
+                                conditionPassed = longFaxPropertyValue < longCompareValue;
                             }
                             break;
                         case RuleOperator.LessThanOrEquals:
@@ -297,7 +297,7 @@ namespace Meldanix.Integrations.Fax
                             }
                             else
                             {
-                                conditionPassed = longFaxPropertyValue <= longCompareValConvertable;
+                                conditionPassed = longFaxPropertyValue <= longCompareValue;
                             }
                             break;
                         case RuleOperator.GreaterThan:
@@ -307,7 +307,7 @@ namespace Meldanix.Integrations.Fax
                             }
                             else
                             {
-                                conditionPassed = longFaxPropertyValue > longCompareValConvertable;
+                                conditionPassed = longFaxPropertyValue > longCompareValue;
                             }
                             break;
                         case RuleOperator.GreaterThanOrEquals:
@@ -317,7 +317,7 @@ namespace Meldanix.Integrations.Fax
                             }
                             else
                             {
-                                conditionPassed = longFaxPropertyValue >= longCompareValConvertable;
+                                conditionPassed = longFaxPropertyValue >= longCompareValue;
                             }
                             break;
                         case RuleOperator.NotEquals:

@@ -334,7 +334,7 @@ namespace Meldanix.Integrations.Fax
                                 krElement.Properties.Add("kList", keywordList);
                             }
 
-                            ElementList kristc = krElement.Properties["kList"] as ElementList;
+                            ElementList recordKeywordList = krElement.Properties["kList"] as ElementList;
                             Element element = new Element();
                             element.Name = "keyword";
                             element.Properties.Add("id", keyMap.ID);
@@ -350,7 +350,7 @@ namespace Meldanix.Integrations.Fax
                                 value = keyMap.FaxProperty;
                             }
                             element.Properties.Add("value", value);
-                            kristc.Add(element);
+                            recordKeywordList.Add(element);
                         }
                     }
 
@@ -475,7 +475,7 @@ namespace Meldanix.Integrations.Fax
         /// <returns>List of KeywordRecord objects</returns>
         public Dictionary<Int64, KeywordRecord> GetKeywordRecordMapForDocumentType(Int64 docTypeID)
         {
-            var list = new Dictionary<Int64, KeywordRecord>();
+            var keywordRecordMap = new Dictionary<Int64, KeywordRecord>();
 
             // On failure this returns whatever was read so far, possibly an empty dictionary, and
             // no exception reaches the caller.
@@ -508,7 +508,7 @@ namespace Meldanix.Integrations.Fax
                     keywordRecord.Keywords = refList;
                     // A duplicate record ID throws here and ends the loop, so only the records
                     // read before it are returned.
-                    list.Add(keywordRecord.ID, keywordRecord);
+                    keywordRecordMap.Add(keywordRecord.ID, keywordRecord);
                 }
             }
             catch (Exception e)
@@ -516,7 +516,7 @@ namespace Meldanix.Integrations.Fax
                 Exception ex = new Exception("Failed retrieve KeywordRecordList from Document Management System. Verify DMS credentials are correct and that the application server is running.", e);
                 Diagnostics.Log.WriteEntry(ex.Message + "\nMessage:\n" + e.Message, System.Diagnostics.EventLogEntryType.Error, 6);
             }
-            return list;
+            return keywordRecordMap;
         }
 
         /// <summary>
@@ -639,7 +639,7 @@ namespace Meldanix.Integrations.Fax
                 if (!String.IsNullOrEmpty(_URI))
                 {
                     Request pingRequest = createRequest("Ping");
-                    Response pingResponse = executeRequest(pingRequest);
+                    executeRequest(pingRequest);
                     status = ServerStatus.Valid;
                 }
             }

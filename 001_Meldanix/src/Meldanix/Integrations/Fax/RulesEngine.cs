@@ -45,7 +45,7 @@ namespace Meldanix.Integrations.Fax
         /// </summary>
         public void Stop()
         {
-            this._workTimer.Change(-1, -1);
+            this._workTimer.Change(Timeout.Infinite, Timeout.Infinite);
             // The abort flag is static, so stopping any engine instance stops processing in every
             // instance.
             RulesEngine._abort = true;
@@ -83,7 +83,7 @@ namespace Meldanix.Integrations.Fax
         /// <summary>
         /// Executes all the rules of this engine's configuration.
         /// </summary>
-        private void executeRules(object o)
+        private void executeRules(object state)
         {
             bool timerLockTaken = false;
             DateTime dtSpanStart = DateTime.Now;
