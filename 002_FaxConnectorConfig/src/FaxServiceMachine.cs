@@ -126,7 +126,6 @@ namespace FaxConnectorConfig
         /// <returns></returns>
         public bool Connect()
         {
-            bool success = false;
             _proxy.Open();
             _configuration = _proxy.GetConfiguration();
             // The first ping fires after 300000 ms (5 minutes) and then every 5 minutes on a
@@ -135,16 +134,14 @@ namespace FaxConnectorConfig
             _keepAliveTimer = new Timer(this.keepAlive, null, 300000, 300000); //every 5min.
             verifyServiceStatus();
 
-            success = true;
-
-            return success;
+            return true;
         }
 
         /// <summary>
         /// This method pings the server to keep the connection alive
         /// </summary>
-        /// <param name="o"></param>
-        private void keepAlive(object o)
+        /// <param name="state"></param>
+        private void keepAlive(object state)
         {
             try 
             { 
@@ -166,10 +163,8 @@ namespace FaxConnectorConfig
             _keepAliveTimer.Dispose();
             _keepAliveTimer = null;
             _proxy.Close();
-            bool success = false;
-            success = true;
 
-            return success;
+            return true;
         }
 
 
@@ -517,15 +512,11 @@ namespace FaxConnectorConfig
 
         public bool Run()
         {
-            bool success = false;
-            success = _proxy.RunService();
-            return success;
+            return _proxy.RunService();
         }
         public bool Pause()
         {
-            bool success = false;
-            success = _proxy.PauseService();
-            return success;
+            return _proxy.PauseService();
         }
         public void DiscardConfiguration()
         {
@@ -538,8 +529,7 @@ namespace FaxConnectorConfig
         }
         public bool SaveConfiguration()
         {
-            bool success = false;
-            success = _proxy.SaveConfiguration(_configuration);
+            bool success = _proxy.SaveConfiguration(_configuration);
             // The dirty flag is cleared and the status refreshed only when the server accepted the
             // save. On failure the edits stay marked as modified.
             if (success)

@@ -64,7 +64,7 @@ namespace FaxConnectorConfig
 
         #endregion
 
-        string _pauseButtonText = Strings.GetString("STR_RF_BEGIN_PROCESSING");
+        string _beginProcessingText = Strings.GetString("STR_RF_BEGIN_PROCESSING");
 
         #region Properties
 
@@ -162,7 +162,7 @@ namespace FaxConnectorConfig
                 {
                     return Strings.GetString("STR_RF_PAUSE");
                 }
-                return _pauseButtonText;
+                return _beginProcessingText;
             }
         }
 
@@ -885,7 +885,7 @@ namespace FaxConnectorConfig
         }
         #endregion
 
-        #region INotifiyPropertyChanged
+        #region INotifyPropertyChanged
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -8,12 +8,12 @@ namespace FaxConnectorConfig
 {
     /// <summary>
     /// DeleteRuleCommand, derived from ICommand, implements a command to remove a rule
-    /// from a FaxServiceMacine
+    /// from a FaxServiceMachine
     /// </summary>
     class DeleteRuleCommand : ICommand
     {
         /// <summary>
-        /// MyModelView, this handle to our Main Window ModelView is required
+        /// _vm, this handle to our Main Window ModelView is required
         /// in order to respond to the command parameter, which is a rule node
         /// from the tree control on that ModelView
         /// </summary>
@@ -245,8 +245,8 @@ namespace FaxConnectorConfig
                 // Count is one past the last index. With three rules, index 2 is last and
                 // disabled, so only 0 and 1 can move down, and a single rule can move in neither
                 // direction.
-                int maxIndex = collection.Count;
-                if (index >= maxIndex - 1)
+                int count = collection.Count;
+                if (index >= count - 1)
                 {
                     result = false;
                 }
@@ -276,14 +276,14 @@ namespace FaxConnectorConfig
 
     /// <summary>
     /// CopyRuleCommand , derived from ICommand, implements a command to copy a rule
-    /// in a FaxServiceMacine
+    /// in a FaxServiceMachine
     /// </summary>
     class CopyRuleCommand : ICommand
     {
         #region data
 
         /// <summary>
-        /// MyModelView, this handle to our Main Window ModelView is required
+        /// _vm, this handle to our Main Window ModelView is required
         /// in order to respond to the command parameter, which is a rule node
         /// from the tree control on that ModelView
         /// </summary>

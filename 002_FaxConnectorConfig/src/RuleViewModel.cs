@@ -89,7 +89,7 @@ namespace FaxConnectorConfig
         private static List<BatchStatus> _batchStatusList = new List<BatchStatus>();
 
         private Visibility _keywordWarningStackPanelVisibility = Visibility.Collapsed;
-        private Visibility _xmlWarningStackPanel = Visibility.Collapsed;
+        private Visibility _xmlWarningStackPanelVisibility = Visibility.Collapsed;
         private Visibility _faxStatusVisibility = Visibility.Visible;
         private Visibility _permissionsVisibility = Visibility.Visible;
 
@@ -289,7 +289,7 @@ namespace FaxConnectorConfig
                 // Clearing the document type also resets InitialStatus to 0 (Unindexed). That goes
                 // through the property, so it raises its own notification and marks the
                 // configuration dirty.
-                if(value == 0) InitialStatus = 0;
+                if(value == 0) InitialStatus = (long)BatchStatusEnum.Unindexed;
                 RaisePropertyChanged("IsInitialStatusEnabled");
             }
         }
@@ -384,8 +384,8 @@ namespace FaxConnectorConfig
 
         public Visibility XmlWarningStackPanelVisibility
         {
-            get { return _xmlWarningStackPanel; }
-            set { _xmlWarningStackPanel = value; RaisePropertyChanged("XmlWarningStackPanelVisibility"); }
+            get { return _xmlWarningStackPanelVisibility; }
+            set { _xmlWarningStackPanelVisibility = value; RaisePropertyChanged("XmlWarningStackPanelVisibility"); }
         }
 
         public Visibility PermissionsVisibility
