@@ -114,12 +114,13 @@ namespace FaxConnectorConfig
             // object.
             ThreadPool.QueueUserWorkItem(new WaitCallback(testConnectionsCallback), this.settingsControl.DataContext);
         }
-        private void testConnectionsCallback(object obj)
+        private void testConnectionsCallback(object state)
         {
             try
             {
-                FaxConnectorServiceConfiguration config = (obj as FaxServiceMachine).Configuration;
-                (obj as FaxServiceMachine).ServiceStatus = (obj as FaxServiceMachine).TestConnections(
+                FaxServiceMachine machine = state as FaxServiceMachine;
+                FaxConnectorServiceConfiguration config = machine.Configuration;
+                machine.ServiceStatus = machine.TestConnections(
                     config.OnBaseURL, config.OnBaseUserName, config.OnBasePassword,
                     config.ServerName, config.RightFaxUserName, config.RightFaxPassword,
                     config.UseNTAuthentication);

@@ -30,8 +30,7 @@ namespace FaxConnectorConfig
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
             string sourceString = value as string;
-            object[] retValue = new object[] { sourceString, !string.IsNullOrEmpty(sourceString) };
-            return retValue;
+            return new object[] { sourceString, !string.IsNullOrEmpty(sourceString) };
         }
         #endregion
     }

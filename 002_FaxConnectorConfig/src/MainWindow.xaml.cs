@@ -94,7 +94,7 @@ namespace FaxConnectorConfig
 
         private void Help_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            var childProcess = Process.Start(_helpFilePath);
+            Process.Start(_helpFilePath);
         }
 
         private void machineTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<Object> e)

@@ -37,19 +37,19 @@ namespace FaxConnectorConfig
     /// The values are copied into a separate list so additions and removals reach the condition
     /// only on save. The entries themselves are shared, not cloned.
     /// </summary>
-    public RuleConditionSetting(RuleCondition editruleCondition)
+    public RuleConditionSetting(RuleCondition editRuleCondition)
     {
-      _ruleCondition = editruleCondition;
+      _ruleCondition = editRuleCondition;
       dataItems = new ObservableCollection<RuleCondition.CompareValue>();
       foreach (RuleCondition.CompareValue value in _ruleCondition.CompareValues)
       {
         dataItems.Add(value);
       }
       InitializeComponent();
-      Loaded += delegate { lstFaxproperty.SelectedItem = editruleCondition.RightFaxProperty; };
+      Loaded += delegate { lstFaxproperty.SelectedItem = editRuleCondition.RightFaxProperty; };
       // The operator list holds enum names from Enum.GetNames, so both selection and parsing go
       // through the name string.
-      lstConditionType.SelectedItem = editruleCondition.Operator.ToString();
+      lstConditionType.SelectedItem = editRuleCondition.Operator.ToString();
     }
 
     public RuleCondition RuleCondition
@@ -90,13 +90,13 @@ namespace FaxConnectorConfig
     {
       _ruleCondition.Operator = (RuleCondition.RuleOperator)Enum.Parse(typeof(RuleCondition.RuleOperator), lstConditionType.SelectedItem.ToString());
       _ruleCondition.RightFaxProperty = lstFaxproperty.SelectedItem.ToString();
-      List<RuleCondition.CompareValue> tmp = new List<RuleCondition.CompareValue>();
+      List<RuleCondition.CompareValue> compareValues = new List<RuleCondition.CompareValue>();
 
       foreach (var item in dataItems)
       {
-        tmp.Add(item);
+        compareValues.Add(item);
       }
-      _ruleCondition.CompareValues = tmp;
+      _ruleCondition.CompareValues = compareValues;
 
       (this.DataContext as RuleViewModel).Machine.IsConfigurationDirty = true;
 

@@ -17,7 +17,7 @@ namespace FaxConnectorConfig
   /// </summary>
   public partial class RuleConditionSettingsControl : UserControl
   {
-    private ObservableCollection<RuleConditionWrapper> _ruleConditiosWrapperList = null;
+    private ObservableCollection<RuleConditionWrapper> _ruleConditionsWrapperList = null;
     /// <summary>
     /// Position of the condition being edited, kept from btnEdit_Click until editSetting_Closing
     /// uses it.
@@ -25,14 +25,14 @@ namespace FaxConnectorConfig
     private int _editIndex = 0;
     public RuleConditionSettingsControl()
     {
-      _ruleConditiosWrapperList = new ObservableCollection<RuleConditionWrapper>();
+      _ruleConditionsWrapperList = new ObservableCollection<RuleConditionWrapper>();
       InitializeComponent();
       this.DataContextChanged += RuleConditionSettingsControl_DataContextChanged;
     }
 
     private void RuleConditionSettingsControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
-      GetAllRules();
+      RebuildWhereConditions();
     }
 
     /// <summary>
@@ -44,10 +44,10 @@ namespace FaxConnectorConfig
       get
       {
         List<RuleCondition> conditions = null;
-        FaxRule config = (this.DataContext as RuleViewModel).Rule;
-        if (config != null)
+        FaxRule rule = (this.DataContext as RuleViewModel).Rule;
+        if (rule != null)
         {
-          conditions = config.Conditions;
+          conditions = rule.Conditions;
         }
         return conditions;
       }
@@ -57,7 +57,7 @@ namespace FaxConnectorConfig
     {
       get
       {
-        return _ruleConditiosWrapperList;
+        return _ruleConditionsWrapperList;
       }
     }
 
@@ -66,19 +66,19 @@ namespace FaxConnectorConfig
     /// condition's index. Only the first wrapper is not an AND clause, so it alone lacks the AND
     /// prefix.
     /// </summary>
-    private void GetAllRules()
+    private void RebuildWhereConditions()
     {
-      _ruleConditiosWrapperList.Clear();
+      _ruleConditionsWrapperList.Clear();
 
       if (this.DataContext is RuleViewModel)
       {
-        FaxRule config = (this.DataContext as RuleViewModel).Rule;
-        if (config != null)
+        FaxRule rule = (this.DataContext as RuleViewModel).Rule;
+        if (rule != null)
         {
           bool isAndClause = false;
-          foreach (RuleCondition condition in config.Conditions)
+          foreach (RuleCondition condition in rule.Conditions)
           {
-            _ruleConditiosWrapperList.Add(new RuleConditionWrapper(condition, isAndClause));
+            _ruleConditionsWrapperList.Add(new RuleConditionWrapper(condition, isAndClause));
             isAndClause = true;
           }
         }
@@ -107,7 +107,7 @@ namespace FaxConnectorConfig
       {
         RuleConditions.Add(con);
       }
-      GetAllRules();
+      RebuildWhereConditions();
     }
 
     private void cleanRuleCondition(RuleCondition ruleCondition)
@@ -130,12 +130,12 @@ namespace FaxConnectorConfig
     {
       FrameworkElement f = sender as FrameworkElement;
       RuleConditionWrapper item = f.DataContext as RuleConditionWrapper;
-      if (_ruleConditiosWrapperList.Contains(item))
+      if (_ruleConditionsWrapperList.Contains(item))
       {
-        int index = _ruleConditiosWrapperList.IndexOf(item);
+        int index = _ruleConditionsWrapperList.IndexOf(item);
         // Valid only because the wrapper list mirrors Conditions index for index.
         RuleConditions.RemoveAt(index);
-        GetAllRules();
+        RebuildWhereConditions();
         (this.DataContext as RuleViewModel).Machine.IsConfigurationDirty = true;
       }
     }
@@ -144,9 +144,9 @@ namespace FaxConnectorConfig
     {
       FrameworkElement f = sender as FrameworkElement;
       RuleConditionWrapper item = f.DataContext as RuleConditionWrapper;
-      if (_ruleConditiosWrapperList.Contains(item))
+      if (_ruleConditionsWrapperList.Contains(item))
       {
-        _editIndex = _ruleConditiosWrapperList.IndexOf(item);
+        _editIndex = _ruleConditionsWrapperList.IndexOf(item);
       }
 
       RuleCondition con = item.RuleCondition;
@@ -174,7 +174,7 @@ namespace FaxConnectorConfig
       else
         RuleConditions.RemoveAt(_editIndex);
 
-      GetAllRules();
+      RebuildWhereConditions();
     }
     
     public class RuleConditionWrapper

@@ -83,7 +83,7 @@ namespace FaxConnectorConfig
 
         #region IMainControl Members
 
-        void refreshMethod(object e)
+        void refreshMethod(object state)
         {
             _timerRunning = true;
 
