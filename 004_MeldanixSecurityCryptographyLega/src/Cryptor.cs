@@ -95,9 +95,9 @@ namespace Meldanix.Security.Cryptography.Legacy
         /// <param name="sFileOut">the output file</param>
         public void DecryptFile(string sFileIn, string sFileOut)
         {
-            using (ICryptoTransform desEncrypt = this._aes.CreateDecryptor())
+            using (ICryptoTransform dec = this._aes.CreateDecryptor())
             using (FileStream fsIn = new FileStream(sFileIn, FileMode.Open, FileAccess.Read))
-            using (CryptoStream cs = new CryptoStream(fsIn, desEncrypt, CryptoStreamMode.Read))
+            using (CryptoStream cs = new CryptoStream(fsIn, dec, CryptoStreamMode.Read))
             using (StreamWriter outWriter = new StreamWriter(sFileOut))
             {
                 outWriter.Write(new StreamReader(cs).ReadToEnd());

@@ -187,9 +187,7 @@ namespace Meldanix.Security.Cryptography.Legacy
         /// <returns>Base64 encoded encrypted string.</returns>
         public string Encrypt(string source, byte[] iv)
         {
-            System.Text.Encoding enc = _encoding;
-
-            byte[] sourceBytes = enc.GetBytes(source);
+            byte[] sourceBytes = _encoding.GetBytes(source);
             sourceBytes = Encrypt(sourceBytes, iv);
 
             return System.Convert.ToBase64String(sourceBytes);
@@ -237,12 +235,9 @@ namespace Meldanix.Security.Cryptography.Legacy
         /// <returns>Decrypted text encoded in the encoding of the current encoding scheme.</returns>
         public string Decrypt(string source, byte[] iv)
         {
-            System.Text.Encoding enc = _encoding;
-            byte[] result = null;
+            byte[] encryptedBytes = System.Convert.FromBase64String(source);
 
-            result = System.Convert.FromBase64String(source);
-
-            return enc.GetString(Decrypt(result, iv));
+            return _encoding.GetString(Decrypt(encryptedBytes, iv));
         }
 
         /// <summary>
@@ -259,9 +254,9 @@ namespace Meldanix.Security.Cryptography.Legacy
 
             MemoryStream ms = new MemoryStream();
 
-            using (CryptoStream encStream = new CryptoStream(ms, _csp.CreateDecryptor(_key, iv), System.Security.Cryptography.CryptoStreamMode.Write))
+            using (CryptoStream decStream = new CryptoStream(ms, _csp.CreateDecryptor(_key, iv), System.Security.Cryptography.CryptoStreamMode.Write))
             {
-                encStream.Write(source, 0, source.Length);
+                decStream.Write(source, 0, source.Length);
             }
             
             return ms.ToArray();
