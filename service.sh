@@ -6,7 +6,7 @@ set -e
 cd "$(dirname "$0")"
 root=$PWD
 run=$root/run
-service=$root/001_Meldanix/src/FaxConnectorSvc/bin/Debug/net48
+service=$root/Meldanix/src/FaxConnectorSvc/bin/Debug/net48
 dms=$root/stubs/DmsServer/bin/Debug/net48
 
 case "$1" in

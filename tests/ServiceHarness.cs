@@ -27,7 +27,7 @@ namespace FaxConnector.Tests
         public ServiceHarness()
         {
             Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            copy(Path.GetFullPath(Path.Combine(_baseFolder, "../../../../001_Meldanix/src/FaxConnectorSvc/bin/Debug/net48")), ServiceFolder);
+            copy(Path.GetFullPath(Path.Combine(_baseFolder, "../../../../Meldanix/src/FaxConnectorSvc/bin/Debug/net48")), ServiceFolder);
             File.Delete(Path.Combine(ServiceFolder, "config.xml"));
             copy(Path.Combine(_baseFolder, "FaxServerSample"), FaxFolder);
             DmsPort = FreePort();
